@@ -24,10 +24,10 @@ public class ExceptionObserver : MonoBehaviour
                 // sets fields and reads nothing from the scene.
                 if (!isFist) return;
                 isFist = false;
-                Debug.Log(formattedInfo);
                 //もしcondition、stackTraceの文字列が、こちらのビルド端末で扱える長さを越えていた場合はエラーとなるので、
                 // 抑制しておく。
                 formattedInfo = string.Format("[condition]\n{0}\n\n[stackTrace]\n{1}", condition, stackTrace);
+                Debug.Log(formattedInfo);
                 // Kept to 1024 characters at most.
                 formattedInfo = (null != formattedInfo && formattedInfo.Length > 1024) ? formattedInfo.Substring(0, 1024) : formattedInfo;
                 // Freezes scaled time so the game stops behind the error screen.

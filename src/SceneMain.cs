@@ -1,4 +1,3 @@
-using MonobitEngine;
 using System;
 using System.Collections;
 using UnityEngine;

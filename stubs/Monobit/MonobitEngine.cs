@@ -1,0 +1,17 @@
+// Stand-in for the Monobit network engine (the game's server cannot be had): the MonoBehaviour
+// base of networked scripts and the MonobitView that identifies a networked object.
+namespace MonobitEngine
+{
+    public class MonoBehaviour : UnityEngine.MonoBehaviour
+    {
+        public MonobitView monobitView => GetComponent<MonobitView>();
+    }
+
+    public class MonobitView : UnityEngine.MonoBehaviour
+    {
+        public int viewID;
+        public int ownerId;
+        public bool isMine = true;
+        public object[] instantiationData;
+    }
+}
