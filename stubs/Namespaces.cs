@@ -1,5 +1,4 @@
 // Stand-ins for outside namespaces that the game's files name only in using lines.
-namespace UniRx { }
 namespace MiniJSON { }
 namespace mun.net { }
 namespace UnityEngine.UI.Extensions { }

@@ -23,9 +23,9 @@ public class ObserverTests
 
         Assert.Equal(0f, Time.timeScale);
         string shown = play.Run("show");
-        Assert.Contains("ExceptionObserver (IMGUI): [condition]\n    System.InvalidOperationException: first", shown);
+        Assert.Contains("ExceptionObserver (IMGUI): [condition]\n    InvalidOperationException: first", shown);
         Assert.DoesNotContain("second", shown);
-        Assert.Contains("Log: [condition]\nSystem.InvalidOperationException: first\n\n[stackTrace]", string.Join("\n", play.Log));
+        Assert.Contains("Log: [condition]\nInvalidOperationException: first\n\n[stackTrace]", string.Join("\n", play.Log));
     }
 
     [Fact]

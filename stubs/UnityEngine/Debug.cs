@@ -17,7 +17,7 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => Write(LogType.Error, message, null);
         public static void LogException(Exception exception) => LogException(exception, null);
         public static void LogException(Exception exception, Object context) =>
-            Write(LogType.Exception, exception.GetType().FullName + ": " + exception.Message, exception.StackTrace ?? string.Empty);
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? string.Empty);
 
         static void Write(LogType type, object message, string stackTrace)
         {
