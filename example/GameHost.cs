@@ -144,7 +144,9 @@ public class GameHost
                     break;
             }
         }
-        return handled;
+        // NGUI: the touched object gets the OnClick message.
+        if (!handled) go.SendMessage("OnClick");
+        return true;
     }
 
     bool Press(GameObject go)
@@ -175,7 +177,9 @@ public class GameHost
     {
         Slider slider = go.GetComponent<Slider>();
         if (slider != null) slider.value = value;
-        return slider != null;
+        UIScrollBar bar = go.GetComponent<UIScrollBar>();
+        if (bar != null) bar.value = value;
+        return slider != null || bar != null;
     }
 
     void Show()
@@ -201,6 +205,7 @@ public class GameHost
             if (c is Behaviour b && !b.enabled) continue;
             if (c is Text text) yield return text.text;
             if (c is InputField field) yield return field.text;
+            if (c is UILabel label) yield return label.text;
         }
     }
 

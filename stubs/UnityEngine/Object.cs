@@ -175,22 +175,26 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// An active object by name, or by a path of names up to it (from a root when it starts
+        /// with '/').
+        /// </summary>
         public static GameObject Find(string name)
         {
-            if (name.Contains("/"))
+            string[] parts = name.Trim('/').Split('/');
+            foreach (GameObject go in PlayerLoop.AllLiveObjects())
             {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (GameObject root in PlayerLoop.Roots())
+                if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+                Transform t = go.transform;
+                int i = parts.Length - 1;
+                while (i > 0 && t.parent != null && t.parent.name == parts[i - 1])
                 {
-                    if (root.name != rootName || !root.activeInHierarchy) continue;
-                    Transform t = slash < 0 ? root.transform : root.transform.Find(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+                    t = t.parent;
+                    i--;
                 }
-                return null;
+                if (i == 0 && (!name.StartsWith("/") || t.parent == null)) return go;
             }
-            return PlayerLoop.AllLiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+            return null;
         }
         public static GameObject FindWithTag(string tag) => PlayerLoop.AllLiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
     }

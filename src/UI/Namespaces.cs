@@ -1,0 +1,3 @@
+// The game's own namespaces that its files name only in using lines.
+namespace UI.Sound { }
+namespace UI.UIWaitingRoom { }
