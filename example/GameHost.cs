@@ -61,7 +61,11 @@ public class GameHost
                 PlayerLoop.Frame();
                 break;
             case "release":
-                if (pressed != null) pressed.GetComponent<EventTrigger>()?.Fire(EventTriggerType.PointerUp, new PointerEventData());
+                if (pressed != null)
+                {
+                    pressed.GetComponent<EventTrigger>()?.Fire(EventTriggerType.PointerUp, new PointerEventData());
+                    pressed.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+                }
                 pressed = null;
                 Input.ReleaseTouch();
                 PlayerLoop.Frame();
@@ -154,6 +158,7 @@ public class GameHost
         pressed = go;
         Input.SetTouch(new Vector2(Screen.width / 2f, Screen.height / 2f));
         go.GetComponent<EventTrigger>()?.Fire(EventTriggerType.PointerDown, new PointerEventData());
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
         return true;
     }
 

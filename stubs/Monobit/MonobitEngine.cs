@@ -1,5 +1,6 @@
 // Stand-in for the Monobit network engine (the game's server cannot be had): the MonoBehaviour
-// base of networked scripts and the MonobitView that identifies a networked object.
+// base of networked scripts, the MonobitView that identifies a networked object, and the MunRPC
+// mark of a remotely callable method.
 namespace MonobitEngine
 {
     public class MonoBehaviour : UnityEngine.MonoBehaviour
@@ -15,3 +16,6 @@ namespace MonobitEngine
         public object[] instantiationData;
     }
 }
+
+[System.AttributeUsage(System.AttributeTargets.Method)]
+public sealed class MunRPC : System.Attribute { }

@@ -72,6 +72,30 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// As Unity's serializer does for a new component: null serialized strings, arrays, lists
+        /// and [Serializable] values become empty ones (nested values to a depth of 7).
+        /// </summary>
+        internal static void InitSerializedFields(object target, int depth = 0)
+        {
+            if (depth > 7) return;
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                object value = t == typeof(string) ? string.Empty
+                    : IsCollection(t) ? Collection(t, new List<object>())
+                    : New(t);
+                if (!IsCollection(t) && t != typeof(string)) InitSerializedFields(value, depth + 1);
+                f.SetValue(target, value);
+            }
+        }
+
+        /// <summary>A new instance, through its parameterless constructor where it has one.</summary>
+        internal static object New(Type type) => type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+            ? Activator.CreateInstance(type, true)
+            : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+
         internal static bool IsCollection(Type t) => t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
         internal static Type ElementType(Type t) => t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 
@@ -110,9 +134,7 @@ namespace UnityEngine
             if (value is Object o && !copyObject) return map.TryGetValue(o, out object mapped) ? mapped : o;
             if (IsCollection(t)) return Collection(t, ((IList)value).Cast<object>().Select(item => CloneValue(item, ElementType(t), map, false)).ToList());
             if (t.IsValueType && t.Namespace == "UnityEngine") return value;
-            object result = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(t, true)
-                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            object result = New(t);
             CopyFields(value, result, t, map);
             return result;
         }

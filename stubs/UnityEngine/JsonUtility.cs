@@ -19,14 +19,10 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json)) return null;
             using JsonDocument doc = JsonDocument.Parse(json, new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip });
             if (doc.RootElement.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
-            object result = New(type);
+            object result = Cloner.New(type);
             Fill(doc.RootElement, result, type);
             return result;
         }
-
-        static object New(Type type) => type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-            ? Activator.CreateInstance(type, true)
-            : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 
         static void Fill(JsonElement element, object target, Type type)
         {
@@ -49,7 +45,7 @@ namespace UnityEngine
                 var items = e.ValueKind == JsonValueKind.Array ? e.EnumerateArray().Select(x => Read(x, element)).ToList() : new List<object>();
                 return Cloner.Collection(type, items);
             }
-            object result = New(type);
+            object result = Cloner.New(type);
             if (e.ValueKind == JsonValueKind.Object) Fill(e, result, type);
             return result;
         }

@@ -118,6 +118,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var c = (Component)Activator.CreateInstance(type, true);
+            Cloner.InitSerializedFields(c);
             Attach(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {

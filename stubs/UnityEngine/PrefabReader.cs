@@ -221,7 +221,7 @@ namespace UnityEngine
             }
             if (text.StartsWith("{"))
             {
-                object value = Activator.CreateInstance(type, true);
+                object value = Cloner.New(type);
                 foreach (string part in Split(text.Substring(1, text.Length - 2), ' ')) Assign(value, Key(part), Value(part), objects, root);
                 return value;
             }
