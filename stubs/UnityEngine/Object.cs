@@ -37,6 +37,7 @@ namespace UnityEngine
         {
             if (!IsNull(obj)) PlayerLoop.QueueDestroy(obj, t);
         }
+        public static void DestroyObject(Object obj) => Destroy(obj);
         public static void DestroyImmediate(Object obj)
         {
             if (!IsNull(obj)) PlayerLoop.DestroyNow(obj);

@@ -1,4 +1,5 @@
-// Stand-in for Unity's renderers and cameras: data holders only, nothing is drawn.
+// Stand-in for Unity's renderers and cameras: data holders only, nothing is drawn; a camera maps
+// viewport points to the world by its orthographic projection.
 using System.Linq;
 
 namespace UnityEngine
@@ -18,6 +19,9 @@ namespace UnityEngine
     {
         public float orthographicSize = 5f;
         public float aspect => (float)Screen.width / Screen.height;
+
+        /// <summary>Orthographic: a viewport point (0..1 across, z the distance ahead) in the world.</summary>
+        public Vector3 ViewportToWorldPoint(Vector3 p) => transform.position + transform.rotation * new Vector3((p.x - 0.5f) * 2f * orthographicSize * aspect, (p.y - 0.5f) * 2f * orthographicSize, p.z);
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));

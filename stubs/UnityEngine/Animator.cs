@@ -1,0 +1,71 @@
+// Stand-in for Unity's Animator: no clips; when enabled it enters the states listed in the prefab
+// (name, tag, length) one after another from the first, staying in the last, and calls the
+// StateMachineBehaviours named in the prefab (OnStateMachineEnter, OnStateEnter, OnStateExit).
+using System;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        [Serializable]
+        public class State
+        {
+            public string name;
+            public string tag;
+            public float length = 1f;
+        }
+
+        public State[] states = new State[0];
+        /// <summary>Class names of the StateMachineBehaviours on the state machine.</summary>
+        public string[] behaviours = new string[0];
+
+        [NonSerialized] StateMachineBehaviour[] behaviourObjects;
+        [NonSerialized] int current;
+        [NonSerialized] float enteredTime;
+
+        StateMachineBehaviour[] Behaviours => behaviourObjects ??= behaviours.Select(n => (StateMachineBehaviour)Activator.CreateInstance(Type.GetType(n, true))).ToArray();
+
+        public T GetBehaviour<T>() where T : StateMachineBehaviour => Behaviours.OfType<T>().FirstOrDefault();
+
+        AnimatorStateInfo Info => new AnimatorStateInfo { tag = states[current].tag };
+
+        void OnEnable()
+        {
+            current = 0;
+            enteredTime = Time.time;
+            foreach (StateMachineBehaviour b in Behaviours) b.OnStateMachineEnter(this, 0);
+            if (states.Length == 0) return;
+            foreach (StateMachineBehaviour b in Behaviours) b.OnStateEnter(this, Info, 0);
+        }
+
+        void Update()
+        {
+            while (current < states.Length - 1 && Time.time - enteredTime >= states[current].length)
+            {
+                enteredTime += states[current].length;
+                foreach (StateMachineBehaviour b in Behaviours) b.OnStateExit(this, Info, 0);
+                current++;
+                foreach (StateMachineBehaviour b in Behaviours) b.OnStateEnter(this, Info, 0);
+            }
+        }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal string tag;
+
+        public bool IsTag(string tag) => this.tag == tag;
+    }
+
+    public abstract class StateMachineBehaviour : Object
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
+    }
+}
