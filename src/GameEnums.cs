@@ -288,3 +288,15 @@ public enum eUI {
     menu_userdata = menu + 1,
     menu_multi_userdata = menu + 2,
 }
+
+/// <summary>
+/// The race items won from treasure slots; the values are the item ids kept in GameSceneData.itemList.
+/// </summary>
+[Serializable]
+public enum eRaceItem {
+    none = 0,
+    missile = 1,
+    dash = 2,
+    net = 3,
+    giant = 5,
+}

@@ -1,7 +1,18 @@
+using System;
+using UniRx;
 using UnityEngine;
 
 public static class Util
 {
+    /// <summary>
+    /// Each frame, the seconds of game time since this was called.
+    /// </summary>
+    public static IObservable<float> RxElapsedUpdate()
+    {
+        float startTime = Time.time;
+        return Observable.EveryUpdate().Select(_ => Time.time - startTime);
+    }
+
     /// <summary>
     /// A black texture of the given size whose alpha is alpha0to255 / 255.
     /// </summary>
