@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using Xunit;
 
@@ -31,5 +32,36 @@ public class RaceWorldTests
         Assert.NotEmpty(JsonUtilityWrapper.LoadFromJson<MiscModels>("Json/Misc").pitBoundModel.appearingDistances);
         // A debug table comes as the downloaded text of such a file.
         Assert.Equal(new[] { 1, 2 }, JsonUtilityWrapper.getJsonArray<GearMaxSpeedRatioModel>("[{\"gear\":1},{\"gear\":2}]").Select(m => m.gear));
+    }
+
+    [Fact]
+    public void TheCameraFollowsItsTargetZoomsOutForSpeedMissilesAndJumpsAndStopsAtTheGoal()
+    {
+        using var play = Open("Prefabs/Others/MainCamera");
+        var cameraManager = Object.FindObjectOfType<CameraManager>();
+        Camera camera = Camera.main;
+        Transform player = new GameObject("Player").transform;
+        Transform ground = new GameObject("Ground").transform;
+        var speed = new ReactiveProperty<float>(0f);
+        cameraManager.SetTarget(player, ground, speed, new ReactiveProperty<float>(10f));
+        player.position = new Vector3(100f, 30f, 0f);
+        play.Run("frames 1");
+        Assert.True(camera.transform.position == new Vector3(105f, 30f, -30f));
+        Assert.Equal(105f, ground.position.x);
+        Assert.Equal(10f, camera.orthographicSize);
+
+        speed.Value = 5f;
+        cameraManager.JumpZoomOut(1f);
+        cameraManager.MissileZoomOut();
+        play.Run("frames 1");
+        Assert.Equal(10f + 1f + 3f + 3f, camera.orthographicSize, 4);
+        cameraManager.JumpZoomOut(0f);
+        play.Run("wait 2.5");
+        Assert.Equal(11f, camera.orthographicSize, 4);
+
+        cameraManager.Stop();
+        player.position = new Vector3(150f, 20f, 0f);
+        play.Run("frames 1");
+        Assert.Equal(105f, camera.transform.position.x);
     }
 }
