@@ -12,6 +12,7 @@ public class ObjectPoolService : SceneSingletonMonoBehaviour<ObjectPoolService>
     private readonly Dictionary<GameObject, GameObject> instance2Prefab = new Dictionary<GameObject, GameObject>();
     private readonly Dictionary<GameObject, List<GameObject>> inUse = new Dictionary<GameObject, List<GameObject>>();
     private readonly Dictionary<GameObject, Stack<GameObject>> released = new Dictionary<GameObject, Stack<GameObject>>();
+    private readonly Stack<GameObject> releasedChunks = new Stack<GameObject>();
 
     public GameObject ReSpawnGameObjectFromPrefab(GameObject prefab, bool setActive)
     {
@@ -69,5 +70,32 @@ public class ObjectPoolService : SceneSingletonMonoBehaviour<ObjectPoolService>
                 ReleaseGameObject(instance);
             }
         }
+    }
+
+    /// <summary>
+    /// A released terrain chunk, or a new one: a GameObject with a child "Mesh" that holds a
+    /// MeshFilter, a MeshRenderer and a MeshCollider.
+    /// </summary>
+    public GameObject ReSpawnChunkObject()
+    {
+        GameObject chunk = null;
+        while (chunk == null && releasedChunks.Count > 0)
+        {
+            chunk = releasedChunks.Pop();
+        }
+        if (chunk == null)
+        {
+            chunk = new GameObject("Chunk");
+            new GameObject("Mesh", typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider)).transform.SetParent(chunk.transform, false);
+        }
+        chunk.SetActive(true);
+        return chunk;
+    }
+
+    public void ReleaseChunkObject(GameObject chunk)
+    {
+        chunk.SetActive(false);
+        chunk.transform.SetParent(transform, false);
+        releasedChunks.Push(chunk);
     }
 }

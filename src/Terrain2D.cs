@@ -657,7 +657,7 @@ public abstract class Terrain2D : MonoBehaviour
 
         myPoint = GetPoint(controlPointIndex, 0);
         lowestPoints.Add(new Vector2(myPoint.x, myPoint.y));
-        myPoint = GetPoint(controlPointIndex, 0);
+        myPoint = GetPoint(controlPointIndex, 1);
         lowestPoints.Add(new Vector2(myPoint.x, myPoint.y));
 
         return lowestPoints;
@@ -724,7 +724,7 @@ public abstract class Terrain2D : MonoBehaviour
     {
         edgeCollider2d = new GameObject("EdgeCollider").SafeGetOrAddComponent<EdgeCollider2D>();
         edgeCollider2d.transform.SetParent(transform, false);
-        edgeCollider2d.gameObject.layer = gameObject.layer;
+        edgeCollider2d.gameObject.layer = layerno;
         edgeCollider2d.gameObject.tag = gameObject.tag;
     }
 
@@ -897,9 +897,17 @@ public abstract class Terrain2D : MonoBehaviour
 
         var listOfPoints = isFlat ? CreateFlatCollider2DPoints(controlPointsindex) : CreateCollider2DPoints(controlPointsindex);
         // Keeps how many points each curve added, so DeleteChunk can later take exactly that many
-        // off the front.
-        traceSegmentCount.Add(listOfPoints.Count);
-        edgeCollider2dPoints.AddRange(listOfPoints);
+        // off the front. A recovered curve lies before every shown one, so its points go first.
+        if (renderedCurveIndexes.Count > 0 && controlPointsindex < renderedCurveIndexes[0])
+        {
+            traceSegmentCount.Insert(0, listOfPoints.Count);
+            edgeCollider2dPoints.InsertRange(0, listOfPoints);
+        }
+        else
+        {
+            traceSegmentCount.Add(listOfPoints.Count);
+            edgeCollider2dPoints.AddRange(listOfPoints);
+        }
 
         // Reset before writing the points, then every collider gets the full joined line.
         if (edgeCollider2d != null)
@@ -939,8 +947,8 @@ public abstract class Terrain2D : MonoBehaviour
 
         chunks.Remove(chunk);
 
-        // Takes points off the front, which is only right because curves are always deleted oldest
-        // first. Recovered curves append their points at the end instead.
+        // Takes points off the front, which is right because curves are always deleted oldest first
+        // and recovered curves put their points at the front.
         var numberOfPointsToRemove = traceSegmentCount[0];
         edgeCollider2dPoints.RemoveRange(0, numberOfPointsToRemove);
         traceSegmentCount.RemoveAt(0);

@@ -17,6 +17,8 @@ public class RaceWorldTests
         return play;
     }
 
+    static eTerrain SoilAt(TerrainManagerSwitcher switcher, float x, float y) => switcher.currentManager.TerrainEnum(new Vector3(x, y, -20f));
+
     [Fact]
     public void TheBootDataHoldsTheRowsThatTheReadersIndex()
     {
@@ -63,5 +65,56 @@ public class RaceWorldTests
         player.position = new Vector3(150f, 20f, 0f);
         play.Run("frames 1");
         Assert.Equal(105f, camera.transform.position.x);
+    }
+
+    [Fact]
+    public void TerrainChunksAreAddedAheadReleasedBehindAndRecoveredWithTheirLayer()
+    {
+        using var play = Open("Prefabs/Others/MainCamera");
+        Transform camera = Camera.main.transform;
+        var switcher = new GameObject("Terrains").AddComponent<TerrainManagerSwitcher>();
+        var added = new List<(eTerrain, GameObject)>();
+        var deleted = new List<(eTerrain, GameObject)>();
+        switcher.onNewChunkAdded = (terrain, chunk, terrain2D) => added.Add((terrain, chunk));
+        switcher.onChunkDeleted = (terrain, chunk) => deleted.Add((terrain, chunk));
+        // Fixed hills, so that the sample points below lie in the layers named.
+        Random.InitState(1);
+        switcher.Switch(2010);
+        play.Run("frames 20");
+
+        var layers = new[] { eTerrain.magma, eTerrain.nendo, eTerrain.tsuchi, eTerrain.suna };
+        Assert.Equal(layers, added.Select(a => a.Item1).Distinct().OrderBy(t => t));
+        Assert.Empty(deleted);
+        Assert.Equal(new[] { eTerrain.none, eTerrain.suna, eTerrain.tsuchi, eTerrain.nendo, eTerrain.magma, eTerrain.none },
+            new[] { 50f, 39f, 28f, 16f, 0f, -20f }.Select(y => SoilAt(switcher, 0f, y)));
+        Assert.True(switcher.currentManager.IsCloseOrAboveGround(new Vector3(0f, 41.5f, 0f)));
+        Assert.False(switcher.currentManager.IsCloseOrAboveGround(new Vector3(0f, 39f, 0f)));
+
+        for (int i = 0; i < 40; i++)
+        {
+            camera.position += new Vector3(10f, 0f, 0f);
+            play.Run("frames 1");
+        }
+        Assert.Equal(eTerrain.suna, SoilAt(switcher, 400f, 39f));
+        Assert.Equal(layers, deleted.Select(d => d.Item1).Distinct().OrderBy(t => t));
+        Assert.All(deleted, d => Assert.Contains(d, added));
+        Assert.Equal(eTerrain.none, SoilAt(switcher, 0f, 39f));
+
+        for (int i = 0; i < 40; i++)
+        {
+            camera.position -= new Vector3(10f, 0f, 0f);
+            play.Run("frames 1");
+        }
+        Assert.Equal(eTerrain.suna, SoilAt(switcher, 0f, 39f));
+
+        // The magma curve is the bottom edge: one flat line, in order, over exactly the shown curves.
+        Terrain2D magma = switcher.currentManager.layers.Single(l => l.terrain == eTerrain.magma).terrain2D;
+        EdgeCollider2D edge = magma.GetComponentInChildren<EdgeCollider2D>();
+        int[] shown = magma.chunks.Select(c => c.Index).ToArray();
+        float[] xs = edge.points.Select(p => p.x).ToArray();
+        Assert.Equal(UnityConstants.Layers.BottomEdge, edge.gameObject.layer);
+        Assert.Equal(magma.GetPoint(shown.Min(), 0f).x, xs.First(), 3);
+        Assert.Equal(magma.GetPoint(shown.Max(), 1f).x, xs.Last(), 3);
+        Assert.True(xs.Zip(xs.Skip(1)).All(pair => pair.First <= pair.Second));
     }
 }
