@@ -117,4 +117,64 @@ public class RaceWorldTests
         Assert.Equal(magma.GetPoint(shown.Max(), 1f).x, xs.Last(), 3);
         Assert.True(xs.Zip(xs.Skip(1)).All(pair => pair.First <= pair.Second));
     }
+
+    [Fact]
+    public void AMovingPointLeavesHolesThatCloseAfterTheirSoilsDuration()
+    {
+        using var play = Open("Prefabs/Others/MainCamera", "Prefabs/Others/Hole");
+        var holes = Object.FindObjectOfType<DrawHoleManager>();
+        holes.DebugSetUpFields(new[]
+        {
+            new DrawHoleManager.HoleDurationModel { terrain = eTerrain.suna, duration = 2f },
+            new DrawHoleManager.HoleDurationModel { terrain = eTerrain.tsuchi, duration = 4f },
+        });
+        // No duration is set for magma, so the last holes stay until cleared.
+        holes.onHoleAdded = hole => hole.position.x < 5f ? eTerrain.suna : hole.position.x < 9.5f ? eTerrain.tsuchi : eTerrain.magma;
+        Transform machine = new GameObject("Machine").transform;
+        machine.position = new Vector3(0f, 30f, 0f);
+        holes.AddTransform(machine, DrawHoleManager.DrawHoleType.character, machine);
+        for (int i = 0; i < 10; i++)
+        {
+            machine.position += new Vector3(1f, 0f, 0f);
+            play.Run("frames 1");
+        }
+        holes.RemoveTransform(machine);
+        holes.OneShot(machine, 2f);
+
+        Assert.True(holes.IsHit(new Vector3(2f, 31f, -20f)));
+        Assert.False(holes.IsHit(new Vector3(2f, 31.5f, -20f)));
+        Assert.True(holes.IsHit(new Vector3(10f, 28.5f, -20f)));
+        play.Run("wait 2.5");
+        Assert.False(holes.IsHit(new Vector3(2f, 30f, -20f)));
+        Assert.True(holes.IsHit(new Vector3(8f, 30f, -20f)));
+        play.Run("wait 2");
+        Assert.False(holes.IsHit(new Vector3(8f, 30f, -20f)));
+        Assert.True(holes.IsHit(new Vector3(10f, 28.5f, -20f)));
+        holes.ClearHoles();
+        Assert.False(holes.IsHit(new Vector3(10f, 28.5f, -20f)));
+    }
+
+    [Fact]
+    public void ABlastCutsTheGroundStripOnBothSidesOfASeamAndItIsRefilledLater()
+    {
+        using var play = Open("Prefabs/Others/MainCamera", "Prefabs/Others/Hole");
+        var strip = Object.FindObjectOfType<PhysicsHoleManager>();
+        bool Solid(float x, float y) => Physics2D.OverlapPoint(new Vector2(x, y), UnityConstants.Layers.PhysicsHoleMask) != null;
+        play.Run("frames 1");
+        Assert.True(Solid(19.5f, 35f) && Solid(20.5f, 35f));
+
+        strip.MakeHole(new Vector3(19.5f, 35f, 0f), 2f, 1f);
+        play.Run("frames 4");
+        Assert.False(Solid(19.5f, 35f) || Solid(20.5f, 35f));
+        Assert.True(Solid(19.5f, 32.5f));
+        play.Run("wait 1.2");
+        Assert.True(Solid(19.5f, 35f) && Solid(20.5f, 35f));
+
+        // Once the first segment is out of view on the left, it is moved to the right end, whole.
+        strip.MakeHole(new Vector3(10f, 35f, 0f), 2f, 10f);
+        Camera.main.transform.position = new Vector3(45f, 42f, -30f);
+        play.Run("frames 4");
+        Assert.False(Solid(10f, 30f));
+        Assert.True(Solid(90f, 35f));
+    }
 }
