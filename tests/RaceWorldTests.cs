@@ -177,4 +177,29 @@ public class RaceWorldTests
         Assert.False(Solid(10f, 30f));
         Assert.True(Solid(90f, 35f));
     }
+
+    [Fact]
+    public void EffectsFollowTheirTargetAndGoBackToThePoolWhenTheyEndOnePerTargetIfAsked()
+    {
+        using var play = Open("Prefabs/Others/FxHandler");
+        play.Run("frames 1");
+        Transform machine = new GameObject("Machine").transform;
+        machine.position = new Vector3(10f, 30f, 0f);
+        GameObject hit = FxHandler.Create(eFx.fx_hit_2, machine);
+        GameObject coin = FxHandler.Create(eFx.fx_get_1, new Vector3(5f, 5f, 0f));
+        GameObject dig = FxHandler.CreateIfNotCreated(eFx.fx_dig_1, machine);
+        GameObject brake = FxHandler.CreateIfNotCreated(eFx.fx_brake_1, machine);
+        Assert.Null(FxHandler.CreateIfNotCreated(eFx.fx_dig_1, machine));
+        machine.position = new Vector3(12f, 31f, 0f);
+        play.Run("frames 1");
+        Assert.True(hit.transform.position == new Vector3(12f, 31f, -1f));
+        Assert.True(coin.transform.position == new Vector3(5f, 5f, -1f));
+
+        play.Run("wait 0.7");
+        Assert.False(hit.activeSelf || coin.activeSelf || dig.activeSelf);
+        Assert.True(brake.activeSelf);
+        Assert.Same(dig, FxHandler.CreateIfNotCreated(eFx.fx_dig_1, machine));
+        FxHandler.Stop(eFx.fx_brake_1, machine);
+        Assert.False(brake.activeSelf);
+    }
 }
