@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Per-prefab pools: ReSpawnGameObjectFromPrefab hands out a released instance of the prefab, or a
-/// new one; ReleaseGameObject deactivates an instance and keeps it under the pool for reuse.
+/// new one; ReleaseGameObject deactivates an instance and keeps it under the pool for reuse. Terrain
+/// chunks have a pool of their own (ReSpawnChunkObject, ReleaseChunkObject).
 /// </summary>
 public class ObjectPoolService : SceneSingletonMonoBehaviour<ObjectPoolService>
 {
