@@ -514,7 +514,7 @@ public abstract class EntityCharacter : ManagedUpdateMonobitBehaviour
         // arrival order.
         var list = gameData.rankingModels.OrderBy(c => c.goalTime).ToList();
         gameData.rankingModels.SafeClear();
-        gameData.rankingModels = list;
+        gameData.rankingModels.AddRange(list);
     }
 
     [MunRPC]

@@ -106,6 +106,13 @@ namespace DG.Tweening
             if (autoKill && owner == null) Kill(false);
         }
 
+        /// <summary>Back to the start values, paused.</summary>
+        public void Rewind(bool includeDelay = true)
+        {
+            if (started) GoTo(0f);
+            completed = playing = false;
+        }
+
         internal virtual void Start() { }
         internal abstract void Apply(float eased, int loop, float time);
 

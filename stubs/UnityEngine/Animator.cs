@@ -1,7 +1,9 @@
 // Stand-in for Unity's Animator: no clips; when enabled it enters the states listed in the prefab
 // (name, tag, length) one after another from the first, staying in the last, and calls the
 // StateMachineBehaviours named in the prefab (OnStateMachineEnter, OnStateEnter, OnStateExit).
+// Its parameters are a plain store; its states and behaviours are its runtimeAnimatorController.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -20,6 +22,7 @@ namespace UnityEngine
         /// <summary>Class names of the StateMachineBehaviours on the state machine.</summary>
         public string[] behaviours = new string[0];
 
+        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         [NonSerialized] StateMachineBehaviour[] behaviourObjects;
         [NonSerialized] int current;
         [NonSerialized] float enteredTime;
@@ -27,6 +30,23 @@ namespace UnityEngine
         StateMachineBehaviour[] Behaviours => behaviourObjects ??= behaviours.Select(n => (StateMachineBehaviour)Activator.CreateInstance(Type.GetType(n, true))).ToArray();
 
         public T GetBehaviour<T>() where T : StateMachineBehaviour => Behaviours.OfType<T>().FirstOrDefault();
+
+        public void SetTrigger(string name) => parameters[name] = true;
+        public void SetBool(string name, bool value) => parameters[name] = value;
+        public void SetFloat(string name, float value) => parameters[name] = value;
+        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
+
+        /// <summary>The states and behaviours, which another Animator can take over; null clears them.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get => states.Length == 0 && behaviours.Length == 0 ? null : new RuntimeAnimatorController { states = states, behaviours = behaviours };
+            set
+            {
+                states = value?.states ?? new State[0];
+                behaviours = value?.behaviours ?? new string[0];
+                behaviourObjects = null;
+            }
+        }
 
         AnimatorStateInfo Info => new AnimatorStateInfo { tag = states[current].tag };
 
@@ -49,6 +69,12 @@ namespace UnityEngine
                 foreach (StateMachineBehaviour b in Behaviours) b.OnStateEnter(this, Info, 0);
             }
         }
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        internal Animator.State[] states;
+        internal string[] behaviours;
     }
 
     public struct AnimatorStateInfo

@@ -1,3 +1,4 @@
 // The game's own namespaces that its files name only in using lines.
+namespace Extention { }
 namespace UI.Sound { }
 namespace UI.UIWaitingRoom { }
