@@ -6,7 +6,7 @@ using UnityEngine;
 namespace UI
 {
 	/// <summary>
-	/// Colour picker. Adds one button per colour row each time Show is called.
+	/// Colour picker. The first Show adds one button per colour row.
 	/// </summary>
 	public class UIColorSelectView : UIView
 	{
@@ -39,12 +39,15 @@ namespace UI
 
 		public override void Show(params object[] input)
 		{
+			if (transform.Find("Colors/ScrollView/Grid").childCount > 0)
+			{
+				return;
+			}
 			Model model = input[0] as Model;
 
 			disposables = new CompositeDisposable();
 			foreach (List<int> item in model.colorListData)
 			{
-				// No clearing happens first, so calling Show again adds a second set of buttons.
 				GameObject gameObject = UnityEngine.Object.Instantiate(colorSelectObj);
 				gameObject.name = "ColorsButton";
 				// Setting parent directly keeps the world transform, so the prefab's local

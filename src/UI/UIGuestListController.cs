@@ -15,7 +15,7 @@ namespace UI {
         private GameSceneData gameData;
 
         /// <summary>
-        /// Show appends to this list without clearing it, so a second Show adds eight more entries.
+        /// Show fills this list anew with the room names.
         /// </summary>
         public List<string> roomList = new List<string>() { };
 
@@ -26,6 +26,7 @@ namespace UI {
             gameData = GameSceneData.Instance;
             player = gameData.player;
             // Fixed room names; they do not come from the network.
+            roomList.Clear();
             roomList.Add("ルーム１");
             roomList.Add("ルーム２");
             roomList.Add("ルーム３");

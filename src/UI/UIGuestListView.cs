@@ -33,10 +33,12 @@ namespace UI
 		}
 
 		/// <summary>
-		/// Each Show adds new buttons without removing the old ones, so showing the screen twice
-		/// lists every room twice.
+		/// The first Show adds the room buttons; a later Show keeps them.
 		/// </summary>
 		public override void Show(params object[] input) {
+			if (this.transform.Find("RoomList/ScrollView/Grid").childCount > 0) {
+				return;
+			}
 			var param = input[0] as Model;
 			disposables = new CompositeDisposable();
 
