@@ -17,9 +17,12 @@ public class BootTests
         Assert.Equal(20, pool.Cast<Transform>().Count(t => t.name == "Hole(Clone)" && !t.gameObject.activeSelf));
         Assert.Equal(4, pool.Cast<Transform>().Count(t => t.name == "fx_smoke_1(Clone)" && !t.gameObject.activeSelf));
         GameSceneData data = GameSceneData.Instance;
+        // The machines read a gear table at gear - 1 (0 for the automatic) and a penalty table at the gear, 0 to 5.
+        Assert.Equal(new[] { 0 }, data.automodels.Select(m => m.gear));
         Assert.Equal(new[] { 1, 2, 3 }, data.gear3models.Select(m => m.gear));
-        Assert.Equal(5, data.gear5models.Length);
-        Assert.Equal(6, data.gearSpeedPenaltyModels.Length);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5 }, data.gear5models.Select(m => m.gear));
+        Assert.Equal(Enumerable.Range(0, 6), data.gearChisouPenaltyModels.Select(m => m.gear));
+        Assert.Equal(Enumerable.Range(0, 6), data.gearSpeedPenaltyModels.Select(m => m.gear));
         Assert.True(data.playerDistanceModel.startDistance > 0f);
         Assert.NotEmpty(data.pitBoundModel.appearingDistances);
         Assert.Equal(5, data.selectedMachineId);

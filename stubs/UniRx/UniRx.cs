@@ -12,10 +12,9 @@ using UnityEngine;
 namespace UniRx
 {
     [Serializable]
-    public struct Unit : IEquatable<Unit>
+    public struct Unit
     {
         public static Unit Default => default;
-        public bool Equals(Unit other) => true;
     }
 
     internal sealed class ActionDisposable : IDisposable

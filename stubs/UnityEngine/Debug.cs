@@ -37,7 +37,6 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static RuntimePlatform platform => RuntimePlatform.Android;
-        public static int targetFrameRate { get; set; } = -1;
 
         internal static void Publish(string condition, string stackTrace, LogType type)
         {

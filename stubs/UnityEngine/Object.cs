@@ -113,8 +113,6 @@ namespace UnityEngine
             PlayerLoop.OnHierarchyActiveChanged(this, was);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
@@ -149,15 +147,14 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-        public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
-            var found = new List<T>();
             for (Transform t = transform; t != null; t = t.parent)
             {
-                if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
+                T found = t.gameObject.GetComponent<T>();
+                if (found != null) return found;
             }
-            return found.ToArray();
+            return default;
         }
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -220,7 +217,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => owner.GetComponentsInParent<T>(includeInactive);
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => owner.SendMessage(methodName, value, options);
 
         internal virtual bool IsEnabled => true;

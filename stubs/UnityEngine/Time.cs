@@ -17,13 +17,10 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         public static float deltaTime => inFixedStep ? fixedDeltaTime : frameDelta;
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
 
         internal static void BeginFrame(float unscaled)
         {
             frameCount++;
-            unscaledDeltaTime = unscaled;
             unscaledTime += unscaled;
             frameDelta = unscaled * timeScale;
             time += frameDelta;
@@ -39,7 +36,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = unscaledTime = fixedTime = frameDelta = unscaledDeltaTime = 0f;
+            time = unscaledTime = fixedTime = frameDelta = 0f;
             frameCount = 0;
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
@@ -74,9 +71,5 @@ namespace UnityEngine
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     /// <summary>Loads here finish at once, so an operation is done when it is handed back.</summary>
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1f;
-    }
+    public class AsyncOperation : YieldInstruction { }
 }

@@ -62,8 +62,6 @@ namespace UnityEngine.UI
         [Serializable] public class SliderEvent : UnityEvent<float> { }
 
         [SerializeField] float m_Value;
-        public float minValue;
-        public float maxValue = 1f;
         public SliderEvent onValueChanged = new SliderEvent();
 
         public float value
@@ -71,10 +69,9 @@ namespace UnityEngine.UI
             get => m_Value;
             set
             {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (m_Value == v) return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
+                if (m_Value == value) return;
+                m_Value = value;
+                onValueChanged.Invoke(value);
             }
         }
     }
@@ -115,7 +112,6 @@ namespace UnityEngine.UI
 
         [SerializeField] int m_Value;
         public List<OptionData> options = new List<OptionData>();
-        public Text captionText;
         public DropdownEvent onValueChanged = new DropdownEvent();
 
         public int value
@@ -126,7 +122,6 @@ namespace UnityEngine.UI
                 int v = Mathf.Clamp(value, 0, Mathf.Max(options.Count - 1, 0));
                 if (m_Value == v) return;
                 m_Value = v;
-                RefreshShownValue();
                 onValueChanged.Invoke(v);
             }
         }
@@ -135,18 +130,11 @@ namespace UnityEngine.UI
         {
             options.Clear();
             m_Value = 0;
-            RefreshShownValue();
         }
 
         public void AddOptions(List<string> texts)
         {
             options.AddRange(texts.Select(t => new OptionData(t)));
-            RefreshShownValue();
-        }
-
-        public void RefreshShownValue()
-        {
-            if (captionText != null) captionText.text = m_Value < options.Count ? options[m_Value].text : string.Empty;
         }
     }
 }
