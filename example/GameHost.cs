@@ -120,8 +120,16 @@ public class GameHost
     void Act(string path, Func<GameObject, bool> action)
     {
         GameObject go = GameObject.Find(path);
-        if (go == null) output.WriteLine("no active object at " + path);
-        else if (!action(go)) output.WriteLine("nothing to do at " + path);
+        try
+        {
+            if (go == null) output.WriteLine("no active object at " + path);
+            else if (!action(go)) output.WriteLine("nothing to do at " + path);
+        }
+        catch (Exception e)
+        {
+            // As Unity's event system does, a script's exception in an input handler is logged.
+            Debug.LogException(e);
+        }
         PlayerLoop.Frame();
     }
 

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 [Serializable]
@@ -66,7 +67,14 @@ public class EventDelegate
         MethodInfo m = Method;
         if (m == null) return false;
         object[] args = parameters.Select(p => p.value == null || p.expectedType.IsInstanceOfType(p.value) ? p.value : Convert.ChangeType(p.value, p.expectedType)).ToArray();
-        m.Invoke(mTarget, args.Length == 0 ? null : args);
+        try
+        {
+            m.Invoke(mTarget, args.Length == 0 ? null : args);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
         return true;
     }
 

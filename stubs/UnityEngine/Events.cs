@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -55,7 +56,7 @@ namespace UnityEngine.Events
                 }
                 catch (TargetInvocationException e)
                 {
-                    Debug.LogException(e.InnerException ?? e);
+                    ExceptionDispatchInfo.Capture(e.InnerException).Throw();
                 }
             }
         }

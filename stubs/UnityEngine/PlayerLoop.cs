@@ -323,7 +323,9 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e, c);
+                Exception inner = e;
+                while (inner is TargetInvocationException && inner.InnerException != null) inner = inner.InnerException;
+                Debug.LogException(inner, c);
                 return null;
             }
         }
