@@ -159,7 +159,6 @@ namespace UnityEngine
 
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
@@ -251,8 +250,7 @@ namespace UnityEngine
             }
             return PlayerLoop.StartCoroutine(this, routine);
         }
-        public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutine(this, routine, null);
-        public void StopCoroutine(IEnumerator routine) => PlayerLoop.StopCoroutine(this, null, routine);
+        public void StopCoroutine(Coroutine routine) => PlayerLoop.StopCoroutine(this, routine);
         public void StopAllCoroutines() => PlayerLoop.StopAllCoroutines(this);
         // Invoke is not stood in, so there is never anything to cancel.
         public void CancelInvoke() { }

@@ -32,7 +32,7 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> AllLiveObjects() => roots.ToArray().SelectMany(t => t.gameObject.SelfAndDescendants(true)).ToArray();
         internal static void AddRoot(GameObject go) { if (!roots.Contains(go.transform)) roots.Add(go.transform); }
         internal static void RemoveRoot(GameObject go) => roots.Remove(go.transform);
-        internal static List<Transform> RootTransforms(GameObject go) => roots;
+        internal static List<Transform> RootTransforms => roots;
 
         /// <summary>Runs build; the objects it makes wake (Awake, OnEnable) together when it returns.</summary>
         public static void Build(Action build)
@@ -340,12 +340,9 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co, IEnumerator routine)
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co)
         {
-            foreach (Coroutine c in coroutines.ToArray())
-            {
-                if (c.owner == owner && (c == co || (routine != null && c.routine == routine))) Stop(c);
-            }
+            if (co != null && co.owner == owner) Stop(co);
         }
 
         internal static void StopAllCoroutines(MonoBehaviour owner)

@@ -89,7 +89,7 @@ namespace UnityEngine
 
         public void SetAsLastSibling()
         {
-            List<Transform> s = parentValue != null ? parentValue.children : PlayerLoop.RootTransforms(gameObject);
+            List<Transform> s = parentValue != null ? parentValue.children : PlayerLoop.RootTransforms;
             s.Remove(this);
             s.Add(this);
         }
