@@ -25,7 +25,7 @@ namespace UnityEngine
         static bool inEndOfFrame, quitDone;
 
         /// <summary>Per-frame hooks for the other stand-ins (tweens, timers, physics).</summary>
-        public static event Action FixedStepped, Updated, LateUpdated, Resetting;
+        public static event Action FixedStepped, Updated, Resetting;
         public static bool QuitRequested { get; internal set; }
 
         internal static IEnumerable<GameObject> Roots() => roots.Select(t => t.gameObject).ToArray();
@@ -204,7 +204,6 @@ namespace UnityEngine
             Resume(null);
             Updated?.Invoke();
             CallAll("LateUpdate");
-            LateUpdated?.Invoke();
             GUI.BeginFrame();
             CallAll("OnGUI");
             GUI.EndFrame();
