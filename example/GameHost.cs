@@ -98,6 +98,13 @@ public class GameHost
                 if (prefab == null) output.WriteLine("no prefab " + rest);
                 else UnityEngine.Object.Instantiate(prefab).name = prefab.name;
                 break;
+            case "gizmos":
+                Gizmos.DrawAll();
+                foreach (var gizmo in Gizmos.Drawn)
+                {
+                    output.WriteLine("mesh " + gizmo.Value + ": " + string.Join(", ", gizmo.Key.vertices) + " triangles " + string.Join(",", gizmo.Key.triangles));
+                }
+                break;
             case "show":
                 Show();
                 break;
@@ -192,7 +199,8 @@ public class GameHost
         if (slider != null) slider.value = value;
         UIScrollBar bar = go.GetComponent<UIScrollBar>();
         if (bar != null) bar.value = value;
-        return slider != null || bar != null;
+        // Otherwise the IMGUI sliders that the object's scripts draw take the value.
+        return slider != null || bar != null || GUI.Slide(go, value);
     }
 
     void Show()
@@ -219,6 +227,7 @@ public class GameHost
             if (c is Text text) yield return text.text;
             if (c is InputField field) yield return field.text;
             if (c is UILabel label) yield return label.text;
+            if (c is TextMesh mesh) yield return mesh.text;
         }
     }
 

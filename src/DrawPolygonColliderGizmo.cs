@@ -23,7 +23,7 @@ public class DrawPolygonColliderGizmo : MonoBehaviour
 
             for (int i = 0; i < path.Length; i++)
             {
-                vert3[i] = new Vector3(path[i].x + transform.position.x, path[i].y, 0);
+                vert3[i] = new Vector3(path[i].x + transform.position.x, path[i].y + transform.position.y, 0);
             }
 
             // Triangle indices refer to positions in path, so vert3 must keep the same order and

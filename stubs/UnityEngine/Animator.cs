@@ -1,6 +1,7 @@
 // Stand-in for Unity's Animator: no clips; when enabled it enters the states listed in the prefab
 // (name, tag, length) one after another from the first, staying in the last, and calls the
-// StateMachineBehaviours named in the prefab (OnStateMachineEnter, OnStateEnter, OnStateExit).
+// StateMachineBehaviours named in the prefab (OnStateMachineEnter, OnStateEnter, OnStateExit);
+// Play enters a state by name at a point of its length.
 // Its parameters are a plain store; its states and behaviours are its runtimeAnimatorController.
 using System;
 using System.Collections.Generic;
@@ -48,7 +49,27 @@ namespace UnityEngine
             }
         }
 
-        AnimatorStateInfo Info => new AnimatorStateInfo { tag = states[current].tag };
+        AnimatorStateInfo Info => new AnimatorStateInfo { name = states[current].name, tag = states[current].tag, normalizedTime = (Time.time - enteredTime) / states[current].length };
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => Info;
+
+        /// <summary>Enters the named state at a normalized time of its length (one layer here).</summary>
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            int index = Array.FindIndex(states, s => s.name == stateName);
+            if (index < 0)
+            {
+                Debug.LogWarning("Animator.GotoState: State could not be found");
+                return;
+            }
+            if (index != current)
+            {
+                foreach (StateMachineBehaviour b in Behaviours) b.OnStateExit(this, Info, 0);
+                current = index;
+                foreach (StateMachineBehaviour b in Behaviours) b.OnStateEnter(this, Info, 0);
+            }
+            enteredTime = Time.time - normalizedTime * states[index].length;
+        }
 
         void OnEnable()
         {
@@ -79,8 +100,10 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string tag;
+        internal string name, tag;
+        public float normalizedTime;
 
+        public bool IsName(string name) => this.name == name;
         public bool IsTag(string tag) => this.tag == tag;
     }
 

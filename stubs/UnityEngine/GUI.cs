@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout): nothing is laid out or drawn. The
 // labels, boxes and button captions of each frame's OnGUI are recorded for the host's show command,
-// and a Button returns true once when the host has clicked its caption.
+// and a Button returns true once when the host has clicked its caption; a HorizontalSlider returns the
+// value that the host has set on the object drawing it.
 using System;
 using System.Collections.Generic;
 
@@ -35,6 +36,8 @@ namespace UnityEngine
     {
         static readonly List<KeyValuePair<Component, string>> shown = new List<KeyValuePair<Component, string>>();
         static string clicked;
+        static readonly HashSet<GameObject> sliders = new HashSet<GameObject>();
+        static readonly Dictionary<GameObject, float> slid = new Dictionary<GameObject, float>();
 
         internal static Component drawing;
         public static GUISkin skin { get; private set; } = new GUISkin();
@@ -44,6 +47,22 @@ namespace UnityEngine
 
         /// <summary>Host API: the button with this caption is clicked in the next frame.</summary>
         public static void Click(string caption) => clicked = caption;
+
+        /// <summary>Host API: the sliders that this object drew in the last frame take the value in the next;
+        /// false when it drew none.</summary>
+        public static bool Slide(GameObject drawer, float value)
+        {
+            if (!sliders.Contains(drawer)) return false;
+            slid[drawer] = value;
+            return true;
+        }
+
+        internal static float Slider(float value, float left, float right)
+        {
+            GameObject drawer = drawing.gameObject;
+            sliders.Add(drawer);
+            return slid.TryGetValue(drawer, out float set) ? Mathf.Clamp(set, Mathf.Min(left, right), Mathf.Max(left, right)) : value;
+        }
 
         internal static void Record(string text)
         {
@@ -58,17 +77,24 @@ namespace UnityEngine
             return true;
         }
 
-        internal static void BeginFrame() => shown.Clear();
+        internal static void BeginFrame()
+        {
+            shown.Clear();
+            sliders.Clear();
+        }
 
         internal static void EndFrame()
         {
             if (clicked != null) Debug.LogWarning("No IMGUI button '" + clicked + "' was shown.");
             clicked = null;
+            slid.Clear();
         }
 
         internal static void Reset()
         {
             shown.Clear();
+            sliders.Clear();
+            slid.Clear();
             clicked = null;
             skin = new GUISkin();
         }
@@ -91,7 +117,7 @@ namespace UnityEngine
         public static void FlexibleSpace() { }
         public static void Label(string text, params GUILayoutOption[] options) => GUI.Record(text);
         public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => value;
+        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => GUI.Slider(value, leftValue, rightValue);
         public static string TextField(string text, params GUILayoutOption[] options) => text;
     }
 }

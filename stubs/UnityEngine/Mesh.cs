@@ -17,6 +17,9 @@ namespace UnityEngine
             uv = new Vector2[0];
         }
 
+        /// <summary>Normals are not kept: nothing is lit.</summary>
+        public void RecalculateNormals() { }
+
         /// <summary>Makes this mesh the meshes given, each moved by its transform.</summary>
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes)
         {
@@ -48,14 +51,5 @@ namespace UnityEngine
         public Mesh sharedMesh;
     }
 
-    public class MeshRenderer : Renderer
-    {
-        public Material[] sharedMaterials = new Material[0];
-
-        public Material sharedMaterial
-        {
-            get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
-            set => sharedMaterials = new[] { value };
-        }
-    }
+    public class MeshRenderer : Renderer { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's renderers and cameras: data holders only, nothing is drawn; a camera maps
+// Stand-in for Unity's renderers, TextMesh and cameras: data holders only, nothing is drawn; a camera maps
 // viewport points to the world by its orthographic projection.
 using System.Linq;
 
@@ -7,6 +7,21 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
+        public Material[] sharedMaterials = new Material[0];
+
+        public Material sharedMaterial
+        {
+            get => sharedMaterials.Length > 0 ? sharedMaterials[0] : null;
+            set => sharedMaterials = new[] { value };
+        }
+
+        /// <summary>Sets the renderer's material (no per-renderer copy is made here).</summary>
+        public Material material { set => sharedMaterial = value; }
+    }
+
+    public class TextMesh : Component
+    {
+        public string text;
     }
 
     public class SpriteRenderer : Renderer

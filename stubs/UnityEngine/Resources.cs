@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Resources: reads the Resources folder of the build output. A .prefab
 // file gives a GameObject (PrefabReader), .json/.txt a TextAsset, .png a blank Sprite or Texture2D,
-// .wav a placeholder AudioClip; a .atlas file lists the sprite names of an atlas, one a line.
+// .wav a placeholder AudioClip, .mat a blank Material; a .atlas file lists the sprite names of an
+// atlas, one a line.
 // Loaded assets are cached, so a path gives the same object each time.
 using System;
 using System.Collections.Generic;
@@ -21,6 +22,7 @@ namespace UnityEngine
             if (type == typeof(TextAsset)) return new[] { ".json", ".txt" };
             if (typeof(Texture).IsAssignableFrom(type) || type == typeof(Sprite)) return new[] { ".png" };
             if (type == typeof(AudioClip)) return new[] { ".wav" };
+            if (type == typeof(Material)) return new[] { ".mat" };
             return new[] { ".prefab", ".json", ".txt", ".png", ".wav" };
         }
 
@@ -52,6 +54,7 @@ namespace UnityEngine
                 case ".json":
                 case ".txt": return new TextAsset(File.ReadAllText(file));
                 case ".wav": return new AudioClip();
+                case ".mat": return new Material();
                 default: return type == typeof(Sprite) ? new Sprite() : (Object)new Texture2D(1, 1);
             }
         }
