@@ -59,7 +59,7 @@ namespace UnityEngine
             int index = Array.FindIndex(states, s => s.name == stateName);
             if (index < 0)
             {
-                Debug.LogWarning("Animator.GotoState: State could not be found");
+                Debug.LogWarning("Animator " + name + ": no state " + stateName);
                 return;
             }
             if (index != current)
