@@ -98,6 +98,10 @@ public class GameHost
                 if (prefab == null) output.WriteLine("no prefab " + rest);
                 else UnityEngine.Object.Instantiate(prefab).name = prefab.name;
                 break;
+            case "otherplayer":
+                OtherPlayer(rest.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                PlayerLoop.Frame();
+                break;
             case "show":
                 Show();
                 break;
@@ -116,6 +120,15 @@ public class GameHost
     static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
     static string First(string text) => text.Split(' ')[0];
     static string Second(string text) => text.Contains(' ') ? text.Substring(text.IndexOf(' ') + 1) : string.Empty;
+
+    /// <summary>NAME ROOM [PASSWORD] [KEY=VALUE ...]: another player makes or joins the room, with those parameters.</summary>
+    void OtherPlayer(string[] args)
+    {
+        string password = args.Skip(2).FirstOrDefault(a => !a.Contains('=')) ?? string.Empty;
+        var other = MonobitEngine.MonobitNetwork.JoinAsOtherPlayer(args[1], password, args[0]);
+        if (other == null) output.WriteLine("room " + args[1] + " refused " + args[0]);
+        else foreach (string[] pair in args.Skip(2).Where(a => a.Contains('=')).Select(a => a.Split('=', 2))) other.customParameters[pair[0]] = pair[1];
+    }
 
     void Act(string path, Func<GameObject, bool> action)
     {

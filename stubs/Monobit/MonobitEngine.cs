@@ -7,7 +7,7 @@ using System.Reflection;
 
 namespace MonobitEngineBase
 {
-    public class MonobitNetwork
+    public partial class MonobitNetwork
     {
         protected MonobitNetwork() { }
 

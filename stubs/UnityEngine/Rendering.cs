@@ -18,6 +18,7 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float orthographicSize = 5f;
+        public RenderTexture targetTexture;
         public float aspect => (float)Screen.width / Screen.height;
 
         /// <summary>Orthographic: a viewport point (0..1 across, z the distance ahead) in the world.</summary>
@@ -25,5 +26,18 @@ namespace UnityEngine
 
         /// <summary>The first enabled camera tagged MainCamera.</summary>
         public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera"));
+    }
+
+    public enum RenderTextureFormat { ARGB32 }
+    public enum RenderTextureReadWrite { Default }
+
+    /// <summary>A texture that a camera renders into; holds its size only.</summary>
+    public class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+        {
+            this.width = width;
+            this.height = height;
+        }
     }
 }
