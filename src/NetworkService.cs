@@ -43,7 +43,7 @@ public class NetworkService : SceneSingletonMonobitBehaviour<NetworkService>
     private static eDebugWindow? shownWindow;
     private bool wasConnected;
 
-    void Start()
+    void Awake()
     {
         wasConnected = isConnect;
     }

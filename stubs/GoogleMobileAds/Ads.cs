@@ -55,17 +55,10 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
-        /// <summary>Whether the banner is on screen.</summary>
-        public bool shown { get; private set; }
-
         public BannerView(string adUnitId, AdSize adSize, AdPosition position) { }
 
-        public void LoadAd(AdRequest request)
-        {
-            shown = true;
-            UnityEngine.Debug.Log("Banner ad shown");
-        }
+        public void LoadAd(AdRequest request) => UnityEngine.Debug.Log("Banner ad shown");
 
-        public void Destroy() => shown = false;
+        public void Destroy() { }
     }
 }

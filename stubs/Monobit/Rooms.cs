@@ -21,6 +21,7 @@ namespace MonobitEngineBase
             {
                 rooms.Clear();
                 lastPlayerId = 0;
+                localName = string.Empty;
                 room = null;
                 player = null;
                 isConnect = isHost = false;
