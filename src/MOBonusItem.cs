@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Extention;
 using System;
+using UniRx;
 
 /// <summary>
 /// Bonus item that, once hit, releases its child map objects one at a time every interval seconds.

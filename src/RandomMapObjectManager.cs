@@ -139,7 +139,7 @@ public class RandomMapObjectManager : EntityMapObjectManager
         // terrain listed twice makes ToDictionary throw.
         terrain2ObjectModelsDictionary = obstacleModelsArray.Where(m =>
         {
-            return m.terrain != eTerrain.NONE &&
+            return m.terrain != eTerrain.none &&
                 m.obstableModels.Length > 0 &&
                  m.obstableModels.Count(m2 => m2.prefab == null) == 0;
         }).ToDictionary(m => m.terrain, m => m.obstableModels);

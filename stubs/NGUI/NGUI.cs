@@ -23,6 +23,8 @@ public class UISprite : UIWidget { }
 public class UI2DSprite : UIWidget
 {
     public Sprite sprite2D;
+    /// <summary>How much of a filled sprite shows, 0 to 1.</summary>
+    public float fillAmount = 1f;
 }
 
 public class UIPanel : MonoBehaviour

@@ -42,6 +42,33 @@ namespace UnityEngine
         }
     }
 
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+
+        /// <summary>Slab test against the box in local space.</summary>
+        internal override float Raycast(Vector3 origin, Vector3 direction)
+        {
+            float near = 0f, far = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float min = center[i] - size[i] / 2f, max = center[i] + size[i] / 2f;
+                if (Mathf.Abs(direction[i]) < 1e-8f)
+                {
+                    if (origin[i] < min || origin[i] > max) return float.PositiveInfinity;
+                    continue;
+                }
+                float t1 = (min - origin[i]) / direction[i], t2 = (max - origin[i]) / direction[i];
+                near = Mathf.Max(near, Mathf.Min(t1, t2));
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            return near <= far ? near : float.PositiveInfinity;
+        }
+    }
+
+    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+
     public struct RaycastHit
     {
         public Collider collider;
@@ -71,5 +98,9 @@ namespace UnityEngine
             }
             return hitInfo.collider != null;
         }
+
+        /// <summary>Every collider here counts as a trigger-capable one, so the query kind changes nothing.</summary>
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
+            => Raycast(origin, direction, out hitInfo, maxDistance, layerMask);
     }
 }

@@ -107,6 +107,7 @@ namespace UnityEngine
     {
         public Vector2 velocity;
         public float gravityScale = 1f;
+        public Vector2 position { get => transform.position; set => transform.position = new Vector3(value.x, value.y, transform.position.z); }
         public float mass = 1f;
         [NonSerialized] Vector2 force;
 
