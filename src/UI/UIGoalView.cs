@@ -68,7 +68,7 @@ namespace UI
 				iLabalList.Add(this.transform.Find("Record-Scroll/Grid/" + newObj.name + "/Label/I").GetComponent<UILabel>());
 				goldLabalList.Add(this.transform.Find("Record-Scroll/Grid/" + newObj.name + "/Label/Gold").GetComponent<UILabel>());
 				icon2DSprlList.Add(this.transform.Find("Record-Scroll/Grid/" + newObj.name + "/Label/Icon").GetComponent<UI2DSprite>());
-				timeRecordFxObjList.Add(GameObject.Find("Record-Scroll/Grid/" + newObj.name + "/Fx"));
+				timeRecordFxObjList.Add(newObj.transform.Find("Fx").gameObject);
 
 				if(i == 0){
 					newObj.transform.localPosition = new Vector3(1300,120,0);
@@ -189,7 +189,7 @@ namespace UI
 				timeRecordObjList[num].transform.localPosition -= new Vector3(80,0,0);
 				if(timeRecordObjList[num].transform.localPosition.x <= 0){
 					Vector3 v = timeRecordV3List[num];
-					Vector3 vv = new Vector3(0,v.y,v.x);
+					Vector3 vv = new Vector3(0,v.y,v.z);
 					timeRecordObjList[num].transform.localPosition = vv;
 				}
 			}

@@ -182,7 +182,6 @@ public class UIMarkerManager : MonoBehaviour
         for (int i = models.Count; --i >= 0;)
         {
             cacheModel = models[i];
-			cacheModel.uiHUDMarker.text = "100";
 
             if (cacheModel.isAppear == false)
             {
@@ -282,7 +281,6 @@ public class UIMarkerManager : MonoBehaviour
                 cacheModel.uiHUDMiniHPBar.gameObject.SetActive(false);
             }
 
-			cacheModel.uiHUDMarker.text = "100";
         }
 
         for (int i = models.Count; --i >= 0; )

@@ -35,14 +35,12 @@ namespace UI
             userData1Label.text = str;
 
             var actorModel = charaModel.actorModel;
-            // The maximum and minimum angle lines both read gripMaxDegree, so they always show the
-            // same number.
             str = string.Format("最大速度:{0}\n加速度:{1}\n旋回速度:{2}\n最大角度:{3}\n最小角度:{4}\n",
                 actorModel.pureMeterPerSecond,
                 actorModel.acceleration,
                 actorModel.turningDegreePerSecond,
                 actorModel.gripMaxDegree,
-                actorModel.gripMaxDegree);
+                actorModel.gripMinDegree);
             userData2Label.text = str;
 
 
