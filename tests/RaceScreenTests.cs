@@ -15,6 +15,7 @@ public class RaceScreenTests
     /// <summary>The race's camera and a local player of 100 HP with the parts its Awake looks up.</summary>
     static PCharacter Race(Play play)
     {
+        GameSceneData.Instance.Dispose();
         play.Run("open Prefabs/Others/MainCamera");
         var go = new GameObject("PCharacter");
         go.SetActive(false);
@@ -54,17 +55,147 @@ public class RaceScreenTests
     static object Field(object target, System.Type owner, string name) => owner.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 
     [Fact]
-    public void TheCountdownClosesAndThenTheRaceIsReadyToStart()
+    public void TheCountdownClosesItselfAndThenTheRaceIsReadyToStart()
     {
         using var play = new Play(UnityConstants.Scenes.DebugSettings);
-        GameSceneData.Instance.isReadyToStart = false;
+        Race(play);
+        UIHandler.Push(eUI.game_main_hud);
         UIHandler.Push(eUI.game_start);
         play.Run("wait 4");
         Assert.True(Active("UIRoot/game_start/Ani"));
         Assert.False(GameSceneData.Instance.isReadyToStart);
         play.Run("wait 1");
         Assert.False(Active("UIRoot/game_start"));
+        Assert.True(Active("UIRoot/game_main_hud"));
         Assert.True(GameSceneData.Instance.isReadyToStart);
+        UIHandler.PopAll();
+        play.Run("frames 1");
+        Assert.False(Active("UIRoot/game_main_hud"));
+    }
+
+    [Fact]
+    public void MarkersShowRivalsOffScreenAtTheirSideWithTheGapAndRivalsOnScreenWithHpAndRank()
+    {
+        using var play = new Play(UnityConstants.Scenes.DebugSettings);
+        PCharacter player = Race(play);
+        GameSceneData.Instance.orderedCharacters.Add(player);
+        var markers = UIHandler.Push<UIMarkerManager>(eUI.game_marker);
+        markers.AddTraget(player.modelCenterTransform, 2, player.mgmProperty, player.currentHPProperty, 100f, "Me", eMachineColor.Color01);
+        Transform rival = new GameObject("Rival").transform;
+        var rivalMgm = new ReactiveProperty<int>(530);
+        var rivalHp = new ReactiveProperty<float>(50f);
+        markers.AddTraget(rival, 1003, rivalMgm, rivalHp, 100f, "Npc", eMachineColor.Color00);
+        Transform marker = markers.transform.Find("Npc"), bar = markers.transform.Cast<Transform>().Last();
+        Assert.Equal("marker_3_0", marker.GetComponent<UI2DSprite>().sprite2D.name);
+
+        rival.position = new Vector3(100f, 42f, 0f);
+        play.Run("frames 1");
+        Assert.True(marker.gameObject.activeSelf && !bar.gameObject.activeSelf);
+        Assert.Equal("+30", marker.GetComponent<UIHUDMarker>().text);
+        Assert.True(marker.localPosition.x > 0f);
+
+        rival.position = new Vector3(2f, 42f, 0f);
+        play.Run("frames 30");
+        Assert.True(!marker.gameObject.activeSelf && bar.gameObject.activeSelf);
+        Assert.Equal(0.5f, bar.GetComponent<UIHUDMiniHPBar>().fillAmount, 2);
+        Assert.Equal("3", bar.Find("Label-Ranking").GetComponent<UILabel>().text);
+
+        // A rival out of sight sits on the side its distance puts it.
+        rivalMgm.Value = 450;
+        rival.gameObject.SetActive(false);
+        play.Run("frames 1");
+        Assert.Equal("-50", marker.GetComponent<UIHUDMarker>().text);
+        Assert.True(marker.localPosition.x < 0f);
+    }
+
+    [Fact]
+    public void TheRouletteDrawsFromTheBoxsTableOneBoxAtATime()
+    {
+        using var play = new Play(UnityConstants.Scenes.DebugSettings);
+        Race(play);
+        var slot = UIHandler.Push<UITreasureSlotManager>(eUI.game_slot);
+        var got = new List<eRaceItem>();
+        Random.InitState(2);
+        slot.AddTreasure(eMapObject.treasure_one, got.Add);
+        slot.AddTreasure(eMapObject.treasure_two, got.Add);
+        play.Run("frames 1");
+        Assert.True(Active("UIRoot/game_slot/BoxOpenRed") && Active("UIRoot/game_slot/BoxWaitBlue2"));
+        play.Run("wait 1.3");
+        Assert.True(Active("UIRoot/game_slot/BoxRed") && !Active("UIRoot/game_slot/BoxOpenRed"));
+        play.Run("wait 4");
+        string shownItem = Play.Find<UI2DSprite>("UIRoot/game_slot/BoxGet/Item").sprite2D.name;
+        Assert.Empty(got);
+        play.Run("wait 1");
+        Assert.Single(got);
+        Assert.Contains(got[0], new[] { eRaceItem.missile, eRaceItem.dash, eRaceItem.net, eRaceItem.giant });
+        Assert.Equal("item-slot-00" + (int)got[0], shownItem);
+        play.Run("wait 6.5");
+        Assert.Equal(2, got.Count);
+    }
+
+    [Fact]
+    public void TheWipeWindowFollowsTheMissileAndHidesAfterItOrAfterTheFallback()
+    {
+        using var play = new Play(UnityConstants.Scenes.DebugSettings);
+        PCharacter player = Race(play);
+        UIHandler.Push(eUI.game_wipewindow);
+        var shot = new GameObject("Missile");
+        shot.SetActive(false);
+        Rigidbody2D body = shot.AddComponent<Rigidbody2D>();
+        EntityMissile missile = shot.AddComponent<Missile01>();
+        play.Run("frames 1");
+        Assert.False(Active("UIRoot/game_wipewindow/Rader"));
+
+        body.position = new Vector2(10f, 20f);
+        player.onShootForWipeWindow(missile);
+        play.Run("frames 1");
+        Assert.True(Active("UIRoot/game_wipewindow/Rader"));
+        body.position = new Vector2(30f, 25f);
+        play.Run("frames 1");
+        Assert.Equal(new Vector3(30f, 25f, 0f), GameObject.Find("UIRoot/game_wipewindow/Camera").transform.position);
+        missile.onReset();
+        play.Run("wait 1.9");
+        Assert.True(Active("UIRoot/game_wipewindow/Rader"));
+        play.Run("wait 0.2");
+        Assert.False(Active("UIRoot/game_wipewindow/Rader"));
+
+        var net = new GameObject("Net");
+        net.SetActive(false);
+        net.transform.position = new Vector3(50f, 30f, 0f);
+        player.onUseNetForWipeWindow(net.AddComponent<Net>());
+        play.Run("frames 1", "wait 9.8");
+        Assert.Equal(new Vector3(50f, 30f, 0f), GameObject.Find("UIRoot/game_wipewindow/Camera").transform.position);
+        play.Run("wait 0.3");
+        Assert.False(Active("UIRoot/game_wipewindow/Rader"));
+    }
+
+    [Fact]
+    public void TheResultsRowsSlideInWithRankTimeGoldAndIconAndTheOwnRowLit()
+    {
+        using var play = new Play(UnityConstants.Scenes.DebugSettings);
+        UIHandler.Push(eUI.game_goal);
+        play.Run("frames 1");
+        var ok = 0;
+        var view = Object.FindObjectOfType<UIGoalView>();
+        view.Show(new UIGoalView.Model { playerMax = 3, onButtonOkClicked = () => ok++ });
+        for (int i = 0; i < 17; i++)
+        {
+            view.ShowLine(0, "Npc", 61, 1004, false);
+            view.ShowLine(1, "Me", 65, 2, true);
+        }
+        string shown = play.Run("frames 1", "show");
+        Assert.Contains("Grid/TimeRecord-0/Label/Record: 01:01", shown);
+        Assert.Contains("Grid/TimeRecord-0/Label/Gold: 10000gold", shown);
+        Assert.Contains("Grid/TimeRecord-1/Label/Num: [6EFFF6]2", shown);
+        Assert.Contains("Grid/TimeRecord-1/Label/Name: [6EFFF6]Me", shown);
+        Transform own = GameObject.Find("UIRoot/game_goal/Record-Scroll/Grid/TimeRecord-1").transform;
+        Assert.True(own.Find("Fx").gameObject.activeSelf);
+        Assert.True(own.localPosition == new Vector3(0f, -15f, 0f));
+        Assert.Equal("marker_2_1", own.Find("Label/Icon").GetComponent<UI2DSprite>().sprite2D.name);
+        Assert.Equal("marker_4_0", GameObject.Find("UIRoot/game_goal/Record-Scroll/Grid/TimeRecord-0/Label/Icon").GetComponent<UI2DSprite>().sprite2D.name);
+        Assert.False(GameObject.Find("UIRoot/game_goal/Record-Scroll/Grid/TimeRecord-0/Fx") != null);
+        play.Run("click UIRoot/game_goal/Button-Ok");
+        Assert.Equal(1, ok);
     }
 
     [Fact]
