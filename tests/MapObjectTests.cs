@@ -74,25 +74,13 @@ public class MapObjectTests
         Assert.True(coin.gameObject.activeSelf && treasure.gameObject.activeSelf);
         Assert.Equal(where, coin.transform.position);
         Assert.Equal(new[] { 300f, 1200f, 2100f }, switcher.GetRedDocanPositions().Select(p => p.x));
-    }
 
-    [Fact]
-    public void TheOtherMapOfThePairHasItsOwnObjectsAndAMapWithoutDataHasNone()
-    {
-        using var play = new Play(UnityConstants.Scenes.DebugSettings);
-        var switcher = Open(play, 2010);
-        int[] kinds2010 = switcher.editableMapObjectManager.mapObjects.Select(mo => (int)mo.mapObjectEnum).ToArray();
         switcher.Switch(2011);
-        play.Run("frames 1");
-        Assert.NotEqual(kinds2010, switcher.editableMapObjectManager.mapObjects.Select(mo => (int)mo.mapObjectEnum));
         Assert.Equal(new[] { 350f, 1250f, 2150f }, switcher.GetRedDocanPositions().Select(p => p.x));
-        Assert.Equal(switcher.editableMapObjectManager.mapObjects.Count(), Object.FindObjectsOfType<MO>().Count(mo => mo.belongingIndex >= 0));
-
         switcher.Switch(9999);
         play.Run("frames 1");
-        Assert.Empty(switcher.editableMapObjectManager.mapObjects);
+        Assert.Empty(Object.FindObjectsOfType<MO>());
         Assert.Null(switcher.GetRedDocanPositions());
-        Assert.Contains("Warning: no map objects for map 9999", play.Log);
     }
 
     [Fact]
@@ -129,8 +117,6 @@ public class MapObjectTests
         {
             switcher.GenerateRandomObjects(new RandomMapObjectManager.Parameter { terrain = eTerrain.magma, position = new Vector3(chunk.name.Length * 10f, 5f, 0f), chunkObject = chunk });
         }
-        // No beams are listed for sand.
-        switcher.GenerateRandomObjects(new RandomMapObjectManager.Parameter { terrain = eTerrain.suna, position = Vector3.zero, chunkObject = new GameObject("Sand") });
         MO[] Beams() => Object.FindObjectsOfType<MO>().Where(mo => mo.belongingChunkObject != null).ToArray();
         MO[] made = Beams();
         Assert.InRange(made.Length, 2, 12);

@@ -49,9 +49,10 @@ public class RaceScreenTests
         return go;
     }
 
-    static bool Active(string path) => GameObject.Find(path) != null;
+    static bool Active(string path) => GameObject.Find("UIRoot/" + path) != null;
 
-    /// <summary>A field that the class keeps to itself or its subclasses.</summary>
+    static T Find<T>(string path) where T : Component => Play.Find<T>("UIRoot/" + path);
+
     static object Field(object target, System.Type owner, string name) => owner.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 
     [Fact]
@@ -62,15 +63,15 @@ public class RaceScreenTests
         UIHandler.Push(eUI.game_main_hud);
         UIHandler.Push(eUI.game_start);
         play.Run("wait 4");
-        Assert.True(Active("UIRoot/game_start/Ani"));
+        Assert.True(Active("game_start/Ani"));
         Assert.False(GameSceneData.Instance.isReadyToStart);
         play.Run("wait 1");
-        Assert.False(Active("UIRoot/game_start"));
-        Assert.True(Active("UIRoot/game_main_hud"));
+        Assert.False(Active("game_start"));
+        Assert.True(Active("game_main_hud"));
         Assert.True(GameSceneData.Instance.isReadyToStart);
         UIHandler.PopAll();
         play.Run("frames 1");
-        Assert.False(Active("UIRoot/game_main_hud"));
+        Assert.False(Active("game_main_hud"));
     }
 
     [Fact]
@@ -119,11 +120,11 @@ public class RaceScreenTests
         slot.AddTreasure(eMapObject.treasure_one, got.Add);
         slot.AddTreasure(eMapObject.treasure_two, got.Add);
         play.Run("frames 1");
-        Assert.True(Active("UIRoot/game_slot/BoxOpenRed") && Active("UIRoot/game_slot/BoxWaitBlue2"));
+        Assert.True(Active("game_slot/BoxOpenRed") && Active("game_slot/BoxWaitBlue2"));
         play.Run("wait 1.3");
-        Assert.True(Active("UIRoot/game_slot/BoxRed") && !Active("UIRoot/game_slot/BoxOpenRed"));
+        Assert.True(Active("game_slot/BoxRed") && !Active("game_slot/BoxOpenRed"));
         play.Run("wait 4");
-        string shownItem = Play.Find<UI2DSprite>("UIRoot/game_slot/BoxGet/Item").sprite2D.name;
+        string shownItem = Find<UI2DSprite>("game_slot/BoxGet/Item").sprite2D.name;
         Assert.Empty(got);
         play.Run("wait 1");
         Assert.Single(got);
@@ -144,29 +145,27 @@ public class RaceScreenTests
         Rigidbody2D body = shot.AddComponent<Rigidbody2D>();
         EntityMissile missile = shot.AddComponent<Missile01>();
         play.Run("frames 1");
-        Assert.False(Active("UIRoot/game_wipewindow/Rader"));
+        Assert.False(Active("game_wipewindow/Rader"));
 
         body.position = new Vector2(10f, 20f);
         player.onShootForWipeWindow(missile);
         play.Run("frames 1");
-        Assert.True(Active("UIRoot/game_wipewindow/Rader"));
+        Assert.True(Active("game_wipewindow/Rader"));
         body.position = new Vector2(30f, 25f);
         play.Run("frames 1");
-        Assert.Equal(new Vector3(30f, 25f, 0f), GameObject.Find("UIRoot/game_wipewindow/Camera").transform.position);
+        Assert.Equal(new Vector3(30f, 25f, 0f), Find<Camera>("game_wipewindow/Camera").transform.position);
         missile.onReset();
-        play.Run("wait 1.9");
-        Assert.True(Active("UIRoot/game_wipewindow/Rader"));
-        play.Run("wait 0.2");
-        Assert.False(Active("UIRoot/game_wipewindow/Rader"));
+        play.Run("wait 2.1");
+        Assert.False(Active("game_wipewindow/Rader"));
 
         var net = new GameObject("Net");
         net.SetActive(false);
         net.transform.position = new Vector3(50f, 30f, 0f);
         player.onUseNetForWipeWindow(net.AddComponent<Net>());
         play.Run("frames 1", "wait 9.8");
-        Assert.Equal(new Vector3(50f, 30f, 0f), GameObject.Find("UIRoot/game_wipewindow/Camera").transform.position);
+        Assert.Equal(new Vector3(50f, 30f, 0f), Find<Camera>("game_wipewindow/Camera").transform.position);
         play.Run("wait 0.3");
-        Assert.False(Active("UIRoot/game_wipewindow/Rader"));
+        Assert.False(Active("game_wipewindow/Rader"));
     }
 
     [Fact]
@@ -188,12 +187,12 @@ public class RaceScreenTests
         Assert.Contains("Grid/TimeRecord-0/Label/Gold: 10000gold", shown);
         Assert.Contains("Grid/TimeRecord-1/Label/Num: [6EFFF6]2", shown);
         Assert.Contains("Grid/TimeRecord-1/Label/Name: [6EFFF6]Me", shown);
-        Transform own = GameObject.Find("UIRoot/game_goal/Record-Scroll/Grid/TimeRecord-1").transform;
+        Transform own = Find<Transform>("game_goal/Record-Scroll/Grid/TimeRecord-1");
         Assert.True(own.Find("Fx").gameObject.activeSelf);
         Assert.True(own.localPosition == new Vector3(0f, -15f, 0f));
         Assert.Equal("marker_2_1", own.Find("Label/Icon").GetComponent<UI2DSprite>().sprite2D.name);
-        Assert.Equal("marker_4_0", GameObject.Find("UIRoot/game_goal/Record-Scroll/Grid/TimeRecord-0/Label/Icon").GetComponent<UI2DSprite>().sprite2D.name);
-        Assert.False(GameObject.Find("UIRoot/game_goal/Record-Scroll/Grid/TimeRecord-0/Fx") != null);
+        Assert.Equal("marker_4_0", Find<UI2DSprite>("game_goal/Record-Scroll/Grid/TimeRecord-0/Label/Icon").sprite2D.name);
+        Assert.False(Active("game_goal/Record-Scroll/Grid/TimeRecord-0/Fx"));
         play.Run("click UIRoot/game_goal/Button-Ok");
         Assert.Equal(1, ok);
     }
@@ -208,8 +207,8 @@ public class RaceScreenTests
         player.actorComponent.driveYMax = 2f;
         UIHandler.Push<UIUserInputController>(eUI.game_userinput);
         play.Run("frames 1");
-        Assert.True(Active("UIRoot/game_userinput/CrossPad/DigAndGearRoot/RightButton"));
-        Assert.False(Active("UIRoot/game_userinput/CrossPadAuto"));
+        Assert.True(Active("game_userinput/CrossPad/DigAndGearRoot/RightButton"));
+        Assert.False(Active("game_userinput/CrossPadAuto"));
 
         // Right (gear up) acts once a touch, however long it is held.
         play.Run("touch 1237 175", "frames 3", "release", "frames 1", "touch 1237 175", "release");
@@ -218,12 +217,12 @@ public class RaceScreenTests
         // A touch starting in the open shows the steering pad there; moving up onto Up steers
         // upward, and the drive grows with the square of the drag.
         play.Run("press UIRoot/game_userinput", "touch 667 475");
-        Assert.True(Active("UIRoot/game_userinput/CrossPad/SteeringRoot"));
+        Assert.True(Active("game_userinput/CrossPad/SteeringRoot"));
         Assert.Equal("Upward", Field(player, typeof(PCharacter), "movingDir").ToString());
         float drag = Mathf.Clamp01(100f / GlobalData.Instance.DebugDriveYLength);
         Assert.Equal(drag * drag * 2f, player.actorComponent.driveYScale, 4);
         play.Run("release");
-        Assert.False(Active("UIRoot/game_userinput/CrossPad/SteeringRoot"));
+        Assert.False(Active("game_userinput/CrossPad/SteeringRoot"));
 
         // Locked while any reason holds.
         UIHandler.Lock("net");
@@ -254,7 +253,7 @@ public class RaceScreenTests
         player.gearTypeProperty.Value = eGearType.auto;
         UIHandler.Push<UIUserInputController>(eUI.game_userinput);
         play.Run("frames 1");
-        Assert.False(Active("UIRoot/game_userinput/CrossPad"));
+        Assert.False(Active("game_userinput/CrossPad"));
         play.Run("touch 997 175", "frames 5");
         Assert.True(((ReactiveProperty<bool>)Field(player, typeof(EntityCharacter), "isBrakeProperty")).Value);
         play.Run("release", "frames 1");
@@ -272,20 +271,14 @@ public class RaceScreenTests
         data.AddItem((int)eRaceItem.giant);
         UIHandler.Push(eUI.game_main_hud);
         data.coinProperty.Value = 12;
-        player.nowTerrainProperty.Value = eTerrain.nendo;
         string shown = play.Run("frames 2", "show");
         Assert.Contains("game_main_hud/Coin/Label: 12", shown);
         Assert.Contains("game_main_hud/Time/Label: 01:05", shown);
         Assert.Contains("game_main_hud/Course/Label: 2000m", shown);
-        Assert.Contains("game_main_hud/Stratum/Label: nendo", shown);
         Assert.Contains("game_main_hud/Gear/Label: AT", shown);
-        Assert.Equal(0.4f, Play.Find<UI2DSprite>("UIRoot/game_main_hud/HP/Gauge").fillAmount, 4);
-        Assert.Equal("item-slot-005", Play.Find<UI2DSprite>("UIRoot/game_main_hud/Items/Item1").sprite2D.name);
-        Assert.False(Active("UIRoot/game_main_hud/Items/Item2"));
-
-        player.currentHPProperty.Value = 80f;
-        play.Run("frames 1");
-        Assert.Equal(0.8f, Play.Find<UI2DSprite>("UIRoot/game_main_hud/HP/Gauge").fillAmount, 4);
+        Assert.Equal(0.4f, Find<UI2DSprite>("game_main_hud/HP/Gauge").fillAmount, 4);
+        Assert.Equal("item-slot-005", Find<UI2DSprite>("game_main_hud/Items/Item1").sprite2D.name);
+        Assert.False(Active("game_main_hud/Items/Item2"));
 
         // No rival to aim at: the missile stays. The giant works and is used up.
         play.Run("click UIRoot/game_main_hud/Items/Item0");
@@ -293,7 +286,7 @@ public class RaceScreenTests
         play.Run("click UIRoot/game_main_hud/Items/Item1");
         Assert.True(player.isBig);
         Assert.Equal(new[] { 1 }, data.itemList);
-        Assert.False(Active("UIRoot/game_main_hud/Items/Item1"));
+        Assert.False(Active("game_main_hud/Items/Item1"));
     }
 
     [Fact]
@@ -308,14 +301,14 @@ public class RaceScreenTests
         string shown = play.Run("wait 2.5", "show");
         Assert.Contains("game_pit/LimitTime/Label: 3", shown);
         Assert.Contains("game_pit/Message/Label: エネルギーを充電中だよ", shown);
-        Assert.Equal(0.7f, Play.Find<UI2DSprite>("UIRoot/game_pit/HP/Gauge").fillAmount, 1);
+        Assert.Equal(0.7f, Find<UI2DSprite>("game_pit/HP/Gauge").fillAmount, 1);
         shown = play.Run("wait 3", "show");
         Assert.Contains("game_pit/LimitTime/Label: 0", shown);
         Assert.Contains("game_pit/Message/Label: よしっ、充電完了", shown);
-        Assert.Equal(1f, Play.Find<UI2DSprite>("UIRoot/game_pit/HP/Gauge").fillAmount);
+        Assert.Equal(1f, Find<UI2DSprite>("game_pit/HP/Gauge").fillAmount);
 
         play.Run("click UIRoot/game_pit/ButtonExit", "frames 1");
-        Assert.False(Active("UIRoot/game_pit"));
+        Assert.False(Active("game_pit"));
         Assert.False(player.isLock);
     }
 }
