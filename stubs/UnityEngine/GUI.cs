@@ -27,7 +27,7 @@ namespace UnityEngine
 
     public class GUISkin
     {
-        public GUIStyle label = new GUIStyle(), button = new GUIStyle(), box = new GUIStyle();
+        public GUIStyle label = new GUIStyle(), button = new GUIStyle(), box = new GUIStyle(), textField = new GUIStyle();
     }
 
     public sealed class GUILayoutOption { }
