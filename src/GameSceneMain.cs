@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 using UI;
 
-public class GameSceneMain : MonoBehaviour
+public class GameSceneMain : UnityEngine.MonoBehaviour
 {
 	[SerializeField] private TerrainManagerSwitcher  terrainManagerSwitcher;
 	[SerializeField] private DrawHoleManager         drawHoleManager;
@@ -935,8 +935,8 @@ private void OnLateUpdate()
 							{
 								case eTerrain.suna:
 									// Random.Range with ints excludes its upper bound, hence the
-									// +1 so that Sand_03 can be chosen.
-									var randomeNum = (eSoundEffect)UnityEngine.Random.Range((int)eSoundEffect.ID048_Race_Dig_Sand_01, (int)eSoundEffect.ID050_Race_Dig_Sand_03 + 1);
+									// +1 so that Sand_3 can be chosen.
+									var randomeNum = (eSoundEffect)UnityEngine.Random.Range((int)eSoundEffect.ID008_Dig_Sand_1, (int)eSoundEffect.ID008_Dig_Sand_3 + 1);
 									var audioSource = soundManager.PlaySEReuse(randomeNum, false);
 									break;
 								case eTerrain.tsuchi:
