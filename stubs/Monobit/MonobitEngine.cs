@@ -1,21 +1,58 @@
 // Stand-in for the Monobit network engine (the game's server cannot be had): the MonoBehaviour
 // base of networked scripts, the MonobitView that identifies a networked object and sends its RPCs
 // (to this process, the only client), the MunRPC mark of a remotely callable method, and the local
-// client's state.
+// client's state; Instantiate and InstantiateSceneObject load a Resources prefab and give its view a
+// new viewID, its owner and the instantiation data before the copy wakes; Destroy.
 using System.Linq;
 using System.Reflection;
 
 namespace MonobitEngineBase
 {
-    public class MonobitNetwork
+    public partial class MonobitNetwork
     {
         protected MonobitNetwork() { }
+
+        /// <summary>The local client's player id; scene objects belong to the room (owner 0).</summary>
+        const int LocalPlayerId = 1;
+        static int lastViewID;
 
         /// <summary>Connected to the server; nothing connects yet.</summary>
         public static bool isConnect { get; protected set; }
 
         /// <summary>The local client hosts the room it is in.</summary>
         public static bool isHost { get; protected set; }
+
+        /// <summary>A copy of the prefab owned by the local client.</summary>
+        public static UnityEngine.GameObject Instantiate(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation, int group, object[] data) =>
+            Spawn(prefabName, position, rotation, data, LocalPlayerId, true);
+
+        /// <summary>A copy of the prefab owned by the room, run by the host.</summary>
+        public static UnityEngine.GameObject InstantiateSceneObject(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation, int group, object[] data) =>
+            Spawn(prefabName, position, rotation, data, 0, isHost);
+
+        public static void Destroy(UnityEngine.GameObject go) => UnityEngine.Object.Destroy(go);
+
+        static UnityEngine.GameObject Spawn(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation, object[] data, int ownerId, bool isMine)
+        {
+            var prefab = UnityEngine.Resources.Load<UnityEngine.GameObject>(prefabName);
+            if (prefab == null)
+            {
+                UnityEngine.Debug.LogError("MonobitNetwork.Instantiate: no prefab " + prefabName);
+                return null;
+            }
+            UnityEngine.GameObject go = null;
+            // The view carries its id, owner and data before the copy's Awake runs, as the engine's does.
+            UnityEngine.PlayerLoop.Build(() =>
+            {
+                go = UnityEngine.Object.Instantiate(prefab, position, rotation);
+                var view = go.GetComponent<MonobitEngine.MonobitView>();
+                view.viewID = ++lastViewID;
+                view.ownerId = ownerId;
+                view.isMine = isMine;
+                view.instantiationData = data;
+            });
+            return go;
+        }
     }
 }
 
