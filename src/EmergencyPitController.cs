@@ -33,20 +33,19 @@ public class EmergencyPitController : ManagedUpdateMonoBehaviour
 
         var pit = pitObject.GetComponent<EmergencyPit>();
 
+        IDisposable pitTimeout = null;
         // Clearing onCommonEnter stops a pooled object that is reused later from running this
         // closure's handler.
         Action hideAction = () =>
         {
-            // This reads the timeoutDisposable field, not a local, so it always disposes whichever
-            // timer is current.
-            timeoutDisposable.Dispose();
+            pitTimeout.Dispose();
             objectPoolService.ReleaseGameObject(pitObject);
             pit.Collider2dEvent.onCommonEnter = null;
         };
 
         // If nothing enters the pit within timeOut seconds, it is released anyway.
-        this.timeoutDisposable = Observable.Timer(TimeSpan.FromSeconds(this.cachePitBounceModel.timeOut))
-            .Subscribe(_ => hideAction());
+        this.timeoutDisposable = pitTimeout = Observable.Timer(TimeSpan.FromSeconds(this.cachePitBounceModel.timeOut))
+            .Subscribe(_ => hideAction()).AddTo(this.gameObject);
 
         pit.Collider2dEvent.onCommonEnter = coll =>
         {
@@ -79,9 +78,6 @@ public class EmergencyPitController : ManagedUpdateMonoBehaviour
         // appears on the next frame.
         if (gamedata.player.transform.position.x > this.cachePitBounceModel.appearingDistances[this.nowAppearingDistanceIndex])
         {
-            // Cancels the earlier timer before the field is overwritten, so that timer cannot fire
-            // later and dispose the new one.
-            timeoutDisposable.SafeDispose();
             PlacePit(gamedata.player.transform.position);
             this.nowAppearingDistanceIndex++;
         }

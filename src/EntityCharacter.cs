@@ -695,7 +695,7 @@ public abstract class EntityCharacter : ManagedUpdateMonobitBehaviour
             // distinguishes characters.
             this.monobitView.viewID = gameData.offlineMonobitViewID++;
         }
-        this.prevStaminaDistance = this.mgmProperty.Value = (int)this.gameObject.transform.position.x;
+        this.mgmProperty.Value = (int)this.gameObject.transform.position.x;
         this.currentHPProperty.DistinctUntilChanged().Subscribe(hp =>
         {
             this.isStayProperty.Value = (hp <= 0f);

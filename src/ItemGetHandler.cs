@@ -15,13 +15,16 @@ public class ItemGetHandler : MonoBehaviour
 
     static ItemGetHandler instance;
 
-    public static void Absorb(Transform from, Transform to, int itemId)
+    /// <summary>
+    /// The absorber takes the item from the other machine: the icon flies from that one to it.
+    /// </summary>
+    public static void Absorb(Transform absorber, Transform from, int itemId)
     {
-        if (instance == null || from == null || to == null)
+        if (instance == null || absorber == null || from == null)
         {
             return;
         }
-        instance.internalAbsorb(from.position, to, itemId);
+        instance.internalAbsorb(from.position, absorber, itemId);
     }
 
     void internalAbsorb(Vector3 from, Transform to, int itemId)

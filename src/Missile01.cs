@@ -44,7 +44,6 @@ public class Missile01 : EntityMissile
         // disposed in OnDisable.
         disposables = new CompositeDisposable();
 
-        transform.SetParent(transform, false);
         // Every launch starts from the shooter's missile point.
         transform.position = srcEntityCharacter.missilePointTransform.position;
         collider2DEvent.IsTrigger = true;

@@ -349,10 +349,9 @@ public class NPCRegulator : ManagedUpdateMonobitBehaviour
                             }
                         }
 
-                        // NPCMembers[i] itself is never null-checked. A destroyed racer in the
-                        // list will throw on its transform access.
                         for (int i = 0; i < NPCMembers.Count; i++)
                         {
+                            if (NPCMembers[i] == null) { continue; }
                             // Each bit marks one sector with a hazard inside that sector's radius:
                             // bit 0 is sector 1 and bit 7 is sector 8. Side sectors 3 and 7 use
                             // the full RADIUS_O of 25. Sectors 1 and 5 use 12.5, which is RADIUS_O

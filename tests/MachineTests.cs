@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using UniRx;
 using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 /// <summary>
 /// The machines as the race scene joins them, offline: the race's services opened from their
@@ -47,6 +49,46 @@ public class MachineTests
         }
     }
 
+
+    static NPCharacter Npc(Play play, int machineId, float x, float y, string name)
+    {
+        var npc = Object.Instantiate(ResourcesWrapper.Load<GameObject>("Prefabs/Machines/NPCharacter"),
+            new Vector3(x, y, 0f), Quaternion.identity).GetComponent<NPCharacter>();
+        npc.machineId = machineId;
+        npc.name = name;
+        play.Run("frames 2");
+        return npc;
+    }
+
+    /// <summary>The item wiring of GameSceneMain: missiles, nets and dropped items.</summary>
+    static void WireItems(params EntityCharacter[] machines)
+    {
+        MissileHandler.onHit = missile =>
+        {
+            var target = missile.hitObject.GetComponent<EntityCharacter>();
+            if (target == null) return;
+            target.Damaged(missile.attack * (missile.srcEntityCharacter.isBig ? 2f : 1f));
+            target.DropItem(missile.srcEntityCharacter);
+        };
+        NetHandler.onHitCharacter = (net, character) =>
+        {
+            character.DropItem(net.srcEntityCharacter);
+            character.CapturedByNet(0.3f, 3);
+        };
+        foreach (EntityCharacter c in machines)
+        {
+            c.onShoot = target => MissileHandler.Shoot(MissileHandler.eMissile.m01, c.rigidbody2d.velocity, c, target, c.transform.localScale.x);
+            c.onUseNet = position => NetHandler.UseNet(c, position, c.modelCenterTransform.localScale.x);
+            c.onDropItem = (thief, item) =>
+            {
+                ItemGetHandler.Absorb(thief.modelCenterTransform, c.modelCenterTransform, item);
+                thief.GetItem(item);
+            };
+        }
+    }
+
+    static GameObject Active(string name) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+
     [Fact]
     public void AMachineLoadsItsModelAndDrivesByGearTerrainAndSteering()
     {
@@ -77,5 +119,89 @@ public class MachineTests
         y = player.transform.position.y;
         Drive(play, player, 2f, eTerrain.suna, player.DownKeyMotionOnUpate);
         Assert.True(player.transform.position.y < y - 1f);
+    }
+
+    [Fact]
+    public void ItemsAMissileHitsAndStealsADashSpeedsANetCatchesAndGiantGrows()
+    {
+        using var play = Race("MissileHandler", "NetHandler", "ItemGetHandler");
+        PCharacter player = Player(play, 1, 0f, 30f);
+        NPCharacter npc = Npc(play, 1, 15f, 30f, "NPC0");
+        GameSceneData data = GameSceneData.Instance;
+        data.npcItemList.Add(3);
+        WireItems(player, npc);
+        Random.InitState(2);
+
+        Assert.True(player.Shoot());
+        Assert.NotNull(Active("Missile01(Clone)"));
+        for (int i = 0; i < 45 && Active("Missile01(Clone)") != null; i++) play.Run("frames 1");
+        Assert.Null(Active("Missile01(Clone)"));
+        // 100 / defence 50 × attack 20; the NPC drops its item to the shooter.
+        Assert.Equal(60f, npc.currentHPProperty.Value);
+        Assert.Equal(new[] { 3 }, data.itemList);
+        Assert.NotNull(Active("DropItemIcon(Clone)"));
+        play.Run("wait 1");
+        Assert.Null(Active("DropItemIcon(Clone)"));
+
+        Assert.True(player.Dash(MySetting.MaxDashDuration));
+        play.Run("frames 3");
+        Assert.Equal(player.sunaMaxSpeed * MySetting.DashSpeedMultiplier, player.actorComponent.currentSpeed, 2);
+
+        Assert.True(player.UseNet());
+        play.Run("frames 2");
+        Assert.Equal(1f, player.actorComponent.currentSpeedMultiplier);
+        Transform nets = GameObject.Find("NetHandler").transform;
+        npc.transform.position = nets.GetChild(0).position;
+        play.Run("frames 2");
+        Assert.Equal(0.3f, npc.actorComponent.currentSpeedMultiplier);
+        Assert.Empty(nets.Cast<Transform>());
+
+        Assert.True(player.Giant());
+        Assert.False(player.Giant());
+        play.Run("wait 3");
+        Assert.True(player.isBig);
+        Assert.Equal(3f, player.transform.localScale.x, 3);
+        // Growing ends the capture of the NPC only for a giant NPC; the player's lasts 7 s.
+        Assert.Equal(1f, npc.actorComponent.currentSpeedMultiplier);
+        play.Run("wait 4.5");
+        Assert.False(player.isBig);
+        Assert.Equal(1f, player.transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void PitsAppearPastEachDistanceTakeThePlayerInAndTheSupplyRestoresAStoppedMachine()
+    {
+        using var play = Race("EmergencyPitHandler");
+        PCharacter player = Player(play, 1, 0f, 30f);
+        GameSceneData.Instance.DoNotForgetToSetField(player, new UniRx.ReactiveProperty<int>(), new int[0], new int[0]);
+        play.Run("open Prefabs/Others/EmergencyPitController", "frames 2");
+        Assert.Null(Active("EmergencyPit(Clone)"));
+
+        player.transform.position = new Vector3(601f, 30f, 0f);
+        play.Run("frames 1");
+        GameObject pit = Active("EmergencyPit(Clone)");
+        Assert.True(pit.transform.position == new Vector3(606f, 35f, 0f));
+        player.transform.position = pit.transform.position;
+        play.Run("frames 2");
+        Assert.Contains("Log: UIHandler.Push game_pit", play.Log);
+        Assert.False(pit.activeSelf);
+
+        // The next pit goes by itself after its time-out.
+        player.transform.position = new Vector3(1201f, 30f, 0f);
+        play.Run("frames 1");
+        Assert.NotNull(Active("EmergencyPit(Clone)"));
+        play.Run("wait 10.5");
+        Assert.Null(Active("EmergencyPit(Clone)"));
+
+        // A stopped machine gets the supply animation, and full HP when it ends (GameSceneMain's wiring).
+        player.isStayProperty.Where(stay => stay)
+            .SelectMany(_ => EmergencyPitHandler.SupplyEnergy(player.modelCenterTransform, true))
+            .Subscribe(_ => player.HPRecover(1));
+        player.Pressed();
+        play.Run("frames 2");
+        Assert.NotNull(Active("PitEmergency(Clone)"));
+        play.Run("wait 5.5");
+        Assert.Null(Active("PitEmergency(Clone)"));
+        Assert.Equal(100f, player.currentHPProperty.Value);
     }
 }
