@@ -204,4 +204,91 @@ public class MachineTests
         Assert.Null(Active("PitEmergency(Clone)"));
         Assert.Equal(100f, player.currentHPProperty.Value);
     }
+
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).SetValue(target, value);
+
+    /// <summary>The NPC parts of the race scene: their root, the start, the spawner on the terrain and the survey.</summary>
+    static (NPCSpawnerManager, NPCRegulator) Npcs(float goalX, params int[] machines)
+    {
+        var root = new GameObject("NPCharacters") { tag = "NPCharacterRoot" };
+        new GameObject("Start") { tag = "StartPosition" }.transform.position = new Vector3(0f, 30f, 0f);
+        var terrains = new GameObject("Terrains").AddComponent<TerrainManagerSwitcher>();
+        terrains.Switch(2010);
+        var spawner = new GameObject("NPCSpawner").AddComponent<NPCSpawnerManager>();
+        Set(spawner, "terrainManagerSwitcher", terrains);
+        spawner.DebugSetUpField(machines, false, goalX);
+        var regulator = new GameObject("NPCRegulator").AddComponent<NPCRegulator>();
+        regulator.CamerasParent = Camera.main.gameObject;
+        regulator.PlayersParent = GameObject.FindWithTag("PCharactersRoot");
+        regulator.NPCsParent = root;
+        regulator.ObjectsParent = GameObject.Find("NetHandler") ?? new GameObject("Objects");
+        regulator.TerrainsParent = new GameObject("MapObjects");
+        GameSceneData.Instance.gameTimeProperty = new ReactiveProperty<int>();
+        return (spawner, regulator);
+    }
+
+    /// <summary>GameSceneMain's per-frame NPC update and race clock.</summary>
+    static void Race(Play play, NPCSpawnerManager spawner, float seconds)
+    {
+        for (int i = 0; i < seconds * PlayerLoop.FramesPerSecond; i++)
+        {
+            spawner.OnUpdate();
+            GameSceneData.Instance.gameTimeProperty.Value = (int)Time.time;
+            play.Run("frames 1");
+        }
+    }
+
+    [Fact]
+    public void NpcsStartOnTheirLanesLockedThenDriveToTheirDepthReachTheGoalAndAreRanked()
+    {
+        using var play = Race();
+        var (spawner, _) = Npcs(400f, 1, 5, 3);
+        spawner.SpawnOnStartPosition();
+        play.Run("frames 2");
+        NPCharacter[] npcs = Object.FindObjectsOfType<NPCharacter>().OrderBy(n => n.name).ToArray();
+        Assert.Equal(new[] { "NPC0", "NPC1", "NPC2" }, npcs.Select(n => n.name));
+        // Two lanes under the start, then behind the player's lane.
+        Assert.Equal(new[] { 26.5f, 23f, 16f }, npcs.Select(n => n.transform.position.y));
+        Assert.All(npcs, n => Assert.True(n.isLock && n.isStartDone && n.tag == "NPC"));
+        Race(play, spawner, 2f);
+        Assert.All(npcs, n => Assert.Equal(0f, n.transform.position.x));
+
+        spawner.UnLockAll();
+        Race(play, spawner, 12f);
+        // Surveyed from 7 s on, each holds its cruising depth, 2 to 12 under the ground line.
+        Assert.All(npcs, n => Assert.InRange(n.transform.position.y, 29.4f, 40.6f));
+        Race(play, spawner, 14f);
+        List<RankingModel> ranking = GameSceneData.Instance.rankingModels;
+        Assert.Equal(npcs.Length, ranking.Count);
+        Assert.Equal(ranking.OrderBy(r => r.goalTime).Select(r => r.name), ranking.Select(r => r.name));
+        Assert.All(ranking, r => Assert.False(r.isOwnPlayer));
+        Assert.Equal(5, ranking.Single(r => r.name == "NPC1").machineId);
+    }
+
+    [Fact]
+    public void DoGoalRanksByGoalTimeOnceAndTheRpcsReachTheMachine()
+    {
+        using var play = Race();
+        GameSceneData data = GameSceneData.Instance;
+        data.gameTimeProperty = new ReactiveProperty<int>(40);
+        PCharacter player = Player(play, 2, 0f, 30f);
+        // Online a machine comes from the network with its machine and name in the instantiation data.
+        var rival = MonobitEngineBase.MonobitNetwork.Instantiate("Prefabs/Machines/NPCharacter", new Vector3(5f, 25f, 0f),
+            Quaternion.identity, 0, new object[] { 4, "Rival" }).GetComponent<NPCharacter>();
+        play.Run("frames 2");
+        Assert.Equal((4, "Rival"), (rival.machineId, rival.name));
+        Assert.NotEqual(player.monobitView.viewID, rival.monobitView.viewID);
+
+        player.DoGoal();
+        data.gameTimeProperty.Value = 35;
+        rival.DoGoal();
+        rival.DoGoal();
+        Assert.Equal(new[] { ("Rival", 35, false), ("Player2", 40, true) }, data.rankingModels.Select(r => (r.name, r.goalTime, r.isOwnPlayer)));
+        Assert.True(player.isGoal && rival.isGoal);
+
+        player.monobitView.RPC("RPCUpdateStatus", MonobitEngine.MonobitTargets.All, 50f, 123, false);
+        player.monobitView.RPC("RPCMapChanged", MonobitEngine.MonobitTargets.All, player.monobitView.viewID, 2);
+        Assert.Equal((50f, 123, 2), (player.currentHPProperty.Value, player.mgmProperty.Value, player.mapId));
+    }
 }
