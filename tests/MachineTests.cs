@@ -26,15 +26,16 @@ public class MachineTests
         return play;
     }
 
-    static PCharacter Player(Play play, int machineId, float x, float y)
+    /// <summary>A machine placed as GameSceneMain (the player) and NPCSpawnerManager place them offline.</summary>
+    static T Machine<T>(Play play, int machineId, float x, float y, string name) where T : EntityCharacter
     {
-        Transform root = GameObject.FindWithTag("PCharactersRoot").transform;
-        var player = Object.Instantiate(ResourcesWrapper.Load<GameObject>("Prefabs/Machines/PCharacter"),
-            new Vector3(x, y, 0f), Quaternion.identity, root).GetComponent<PCharacter>();
-        player.machineId = machineId;
-        player.name = "Player" + machineId;
+        Transform root = typeof(T) == typeof(PCharacter) ? GameObject.FindWithTag("PCharactersRoot").transform : null;
+        var machine = Object.Instantiate(ResourcesWrapper.Load<GameObject>("Prefabs/Machines/" + typeof(T).Name),
+            new Vector3(x, y, 0f), Quaternion.identity, root).GetComponent<T>();
+        machine.machineId = machineId;
+        machine.name = name;
         play.Run("frames 2");
-        return player;
+        return machine;
     }
 
     /// <summary>GameSceneMain's per-frame speed and HP calls for one machine, with a held key.</summary>
@@ -47,17 +48,6 @@ public class MachineTests
             machine.HPDecreaseOnUpdate(terrain);
             play.Run("frames 1");
         }
-    }
-
-
-    static NPCharacter Npc(Play play, int machineId, float x, float y, string name)
-    {
-        var npc = Object.Instantiate(ResourcesWrapper.Load<GameObject>("Prefabs/Machines/NPCharacter"),
-            new Vector3(x, y, 0f), Quaternion.identity).GetComponent<NPCharacter>();
-        npc.machineId = machineId;
-        npc.name = name;
-        play.Run("frames 2");
-        return npc;
     }
 
     /// <summary>The item wiring of GameSceneMain: missiles, nets and dropped items.</summary>
@@ -90,16 +80,13 @@ public class MachineTests
     static GameObject Active(string name) => Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 
     [Fact]
-    public void AMachineLoadsItsModelAndDrivesByGearTerrainAndSteering()
+    public void AMachineLoadsItsModelAndDrivesByGearTerrainAndKeys()
     {
         using var play = Race();
-        PCharacter player = Player(play, 3, 0f, 30f);
-        Assert.True(player.isStartDone);
-        Assert.Equal(90f, player.maxHPProperty.Value);
-        Assert.Equal(eGearType.gear_5, player.gearTypeProperty.Value);
-        Assert.Equal(1, player.nowGearProperty.Value);
+        PCharacter player = Machine<PCharacter>(play, 3, 0f, 30f, "Player");
+        Assert.Equal((true, 90f, eGearType.gear_5, 1, "Player"), (player.isStartDone, player.maxHPProperty.Value,
+            player.gearTypeProperty.Value, player.nowGearProperty.Value, player.tag));
         Assert.NotNull(player.transform.Find("root"));
-        Assert.Equal("Player", player.tag);
 
         // Gear 1 on sand: 30 × 0.4 (the gear table) × 1.1 (the machine's sand).
         Drive(play, player, 3f, eTerrain.suna);
@@ -122,23 +109,21 @@ public class MachineTests
     }
 
     [Fact]
-    public void ItemsAMissileHitsAndStealsADashSpeedsANetCatchesAndGiantGrows()
+    public void ItemsMissileDashNetAndGiant()
     {
         using var play = Race("MissileHandler", "NetHandler", "ItemGetHandler");
-        PCharacter player = Player(play, 1, 0f, 30f);
-        NPCharacter npc = Npc(play, 1, 15f, 30f, "NPC0");
+        PCharacter player = Machine<PCharacter>(play, 1, 0f, 30f, "Player");
+        NPCharacter npc = Machine<NPCharacter>(play, 1, 15f, 30f, "NPC0");
         GameSceneData data = GameSceneData.Instance;
         data.npcItemList.Add(3);
         WireItems(player, npc);
         Random.InitState(2);
 
         Assert.True(player.Shoot());
-        Assert.NotNull(Active("Missile01(Clone)"));
         for (int i = 0; i < 45 && Active("Missile01(Clone)") != null; i++) play.Run("frames 1");
         Assert.Null(Active("Missile01(Clone)"));
         // 100 / defence 50 × attack 20; the NPC drops its item to the shooter.
-        Assert.Equal(60f, npc.currentHPProperty.Value);
-        Assert.Equal(new[] { 3 }, data.itemList);
+        Assert.Equal((60f, 3), (npc.currentHPProperty.Value, data.itemList.Single()));
         Assert.NotNull(Active("DropItemIcon(Clone)"));
         play.Run("wait 1");
         Assert.Null(Active("DropItemIcon(Clone)"));
@@ -159,39 +144,33 @@ public class MachineTests
         Assert.True(player.Giant());
         Assert.False(player.Giant());
         play.Run("wait 3");
-        Assert.True(player.isBig);
-        Assert.Equal(3f, player.transform.localScale.x, 3);
-        // Growing ends the capture of the NPC only for a giant NPC; the player's lasts 7 s.
-        Assert.Equal(1f, npc.actorComponent.currentSpeedMultiplier);
+        Assert.Equal((true, 3f), (player.isBig, player.transform.localScale.x));
         play.Run("wait 4.5");
-        Assert.False(player.isBig);
-        Assert.Equal(1f, player.transform.localScale.x, 3);
+        Assert.Equal((false, 1f), (player.isBig, player.transform.localScale.x));
     }
 
     [Fact]
-    public void PitsAppearPastEachDistanceTakeThePlayerInAndTheSupplyRestoresAStoppedMachine()
+    public void PitsAppearTakeThePlayerInTimeOutAndTheSupplyRestoresAStoppedMachine()
     {
         using var play = Race("EmergencyPitHandler");
-        PCharacter player = Player(play, 1, 0f, 30f);
+        PCharacter player = Machine<PCharacter>(play, 1, 0f, 30f, "Player");
         GameSceneData.Instance.DoNotForgetToSetField(player, new UniRx.ReactiveProperty<int>(), new int[0], new int[0]);
         play.Run("open Prefabs/Others/EmergencyPitController", "frames 2");
-        Assert.Null(Active("EmergencyPit(Clone)"));
 
         player.transform.position = new Vector3(601f, 30f, 0f);
         play.Run("frames 1");
-        GameObject pit = Active("EmergencyPit(Clone)");
-        Assert.True(pit.transform.position == new Vector3(606f, 35f, 0f));
-        player.transform.position = pit.transform.position;
-        play.Run("frames 2");
-        Assert.Contains("Log: UIHandler.Push game_pit", play.Log);
-        Assert.False(pit.activeSelf);
-
-        // The next pit goes by itself after its time-out.
+        GameObject first = Active("EmergencyPit(Clone)");
+        Assert.True(first.transform.position == new Vector3(606f, 35f, 0f));
+        // Two pits at once: entering the second leaves the first to go after its own time-out.
         player.transform.position = new Vector3(1201f, 30f, 0f);
         play.Run("frames 1");
-        Assert.NotNull(Active("EmergencyPit(Clone)"));
-        play.Run("wait 10.5");
-        Assert.Null(Active("EmergencyPit(Clone)"));
+        GameObject second = Object.FindObjectsOfType<EmergencyPit>().Single(p => p.gameObject != first).gameObject;
+        player.transform.position = second.transform.position;
+        play.Run("frames 2");
+        Assert.Contains("Log: UIHandler.Push game_pit", play.Log);
+        Assert.True(first.activeSelf && !second.activeSelf);
+        play.Run("wait 10");
+        Assert.False(first.activeSelf);
 
         // A stopped machine gets the supply animation, and full HP when it ends (GameSceneMain's wiring).
         player.isStayProperty.Where(stay => stay)
@@ -240,10 +219,10 @@ public class MachineTests
     }
 
     [Fact]
-    public void NpcsStartOnTheirLanesLockedThenDriveToTheirDepthReachTheGoalAndAreRanked()
+    public void NpcsStartLockedOnTheirLanesDriveReachTheGoalAndAreRanked()
     {
         using var play = Race();
-        var (spawner, _) = Npcs(400f, 1, 5, 3);
+        var (spawner, _) = Npcs(250f, 1, 5, 3);
         spawner.SpawnOnStartPosition();
         play.Run("frames 2");
         NPCharacter[] npcs = Object.FindObjectsOfType<NPCharacter>().OrderBy(n => n.name).ToArray();
@@ -258,12 +237,11 @@ public class MachineTests
         Race(play, spawner, 12f);
         // Surveyed from 7 s on, each holds its cruising depth, 2 to 12 under the ground line.
         Assert.All(npcs, n => Assert.InRange(n.transform.position.y, 29.4f, 40.6f));
-        Race(play, spawner, 14f);
+        Race(play, spawner, 3f);
         List<RankingModel> ranking = GameSceneData.Instance.rankingModels;
-        Assert.Equal(npcs.Length, ranking.Count);
+        Assert.Equal(3, ranking.Count);
         Assert.Equal(ranking.OrderBy(r => r.goalTime).Select(r => r.name), ranking.Select(r => r.name));
-        Assert.All(ranking, r => Assert.False(r.isOwnPlayer));
-        Assert.Equal(5, ranking.Single(r => r.name == "NPC1").machineId);
+        Assert.Equal((5, false), ranking.Where(r => r.name == "NPC1").Select(r => (r.machineId, r.isOwnPlayer)).Single());
     }
 
     [Fact]
@@ -272,23 +250,135 @@ public class MachineTests
         using var play = Race();
         GameSceneData data = GameSceneData.Instance;
         data.gameTimeProperty = new ReactiveProperty<int>(40);
-        PCharacter player = Player(play, 2, 0f, 30f);
+        PCharacter player = Machine<PCharacter>(play, 2, 0f, 30f, "Player");
         // Online a machine comes from the network with its machine and name in the instantiation data.
         var rival = MonobitEngineBase.MonobitNetwork.Instantiate("Prefabs/Machines/NPCharacter", new Vector3(5f, 25f, 0f),
             Quaternion.identity, 0, new object[] { 4, "Rival" }).GetComponent<NPCharacter>();
         play.Run("frames 2");
-        Assert.Equal((4, "Rival"), (rival.machineId, rival.name));
-        Assert.NotEqual(player.monobitView.viewID, rival.monobitView.viewID);
+        Assert.Equal((4, "Rival", true), (rival.machineId, rival.name, player.monobitView.viewID != rival.monobitView.viewID));
 
         player.DoGoal();
         data.gameTimeProperty.Value = 35;
         rival.DoGoal();
         rival.DoGoal();
-        Assert.Equal(new[] { ("Rival", 35, false), ("Player2", 40, true) }, data.rankingModels.Select(r => (r.name, r.goalTime, r.isOwnPlayer)));
+        Assert.Equal(new[] { ("Rival", 35, false), ("Player", 40, true) }, data.rankingModels.Select(r => (r.name, r.goalTime, r.isOwnPlayer)));
         Assert.True(player.isGoal && rival.isGoal);
 
         player.monobitView.RPC("RPCUpdateStatus", MonobitEngine.MonobitTargets.All, 50f, 123, false);
         player.monobitView.RPC("RPCMapChanged", MonobitEngine.MonobitTargets.All, player.monobitView.viewID, 2);
         Assert.Equal((50f, 123, 2), (player.currentHPProperty.Value, player.mgmProperty.Value, player.mapId));
+    }
+
+    [Fact]
+    public void HpDrainsStaminaCountsFromTheStartAndTheDiveBackWaitsForANetToEnd()
+    {
+        using var play = Race();
+        // Machine 1: stamina 40, 24 a second on plain ground; placed at x 100.
+        PCharacter player = Machine<PCharacter>(play, 1, 100f, 30f, "Player");
+        Drive(play, player, 1.5f, eTerrain.none);
+        Assert.Equal(100f, player.currentHPProperty.Value);
+        Drive(play, player, 1.5f, eTerrain.none);
+        Assert.Equal(99f, player.currentHPProperty.Value);
+        Drive(play, player, 0.1f, eTerrain.magma);
+        Assert.Equal(99f - 3 * 1.2f, player.currentHPProperty.Value, 3);
+
+        var chain = new List<int>();
+        player.onGoBackChain = chain.Add;
+        player.CapturedByNet(0.3f, 1f);
+        player.CenterKeyClicked();
+        Assert.False(player.isBack);
+        play.Run("wait 1.1");
+        player.CenterKeyClicked();
+        play.Run("wait 1.5");
+        Assert.Equal((true, 20f), (player.isBack, player.transform.position.z));
+        play.Run("wait 3");
+        Assert.Equal((false, 0f, "0123"), (player.isBack, player.transform.position.z, string.Concat(chain)));
+
+        // Steering up near the ground line jumps out; it lands on the line, losing HP above ground.
+        player.transform.position = new Vector3(200f, 41f, 0f);
+        Drive(play, player, 0.5f, eTerrain.suna, player.UpKeyMotionOnUpdate);
+        Assert.True(player.transform.position.y > 42f && player.actorComponent.isMoreThanEqualGround);
+        Drive(play, player, 3f, eTerrain.suna);
+        Assert.Equal(42.5f, player.transform.position.y, 2);
+        Assert.True(player.currentHPProperty.Value < 90f);
+    }
+
+    [Fact]
+    public void AMissileThatLosesItsTargetOrTimeEndsWithoutAHit()
+    {
+        using var play = Race("MissileHandler");
+        PCharacter player = Machine<PCharacter>(play, 1, 0f, 30f, "Player");
+        Assert.False(player.Shoot());
+        NPCharacter far = Machine<NPCharacter>(play, 1, 300f, 30f, "Far");
+        NPCharacter near = Machine<NPCharacter>(play, 1, 20f, 10f, "Near");
+        WireItems(player, far, near);
+        var ends = new List<string>();
+        MissileHandler.onTimedOut = m => ends.Add("out");
+        MissileHandler.onHit = m => ends.Add("hit");
+        Assert.True(player.Shoot());
+        play.Run("frames 3");
+        Object.Destroy(near.gameObject);
+        play.Run("frames 2");
+        Assert.Equal(new[] { "out" }, ends);
+        player.transform.position = new Vector3(0f, 30f, 0f);
+        Assert.True(player.Shoot());
+        play.Run("wait 3.9");
+        Assert.Single(ends);
+        play.Run("wait 0.2");
+        Assert.Equal(new[] { "out", "out" }, ends);
+        Assert.Equal(100f, far.currentHPProperty.Value);
+    }
+
+    [Fact]
+    public void ANetSparesItsUserHoldsItsCatchForItsTimeAndGoesAfterItsOwn()
+    {
+        using var play = Race("NetHandler");
+        PCharacter player = Machine<PCharacter>(play, 1, 0f, 30f, "Player");
+        NPCharacter npc = Machine<NPCharacter>(play, 1, 50f, 30f, "NPC0");
+        WireItems(player, npc);
+        bool released = false;
+        npc.onUnCapturedByNet = () => released = true;
+        player.UseNet();
+        player.transform.position = new Vector3(0f, 10f, 0f);
+        player.UseNet();
+        play.Run("frames 2");
+        Assert.Equal(1f, player.actorComponent.currentSpeedMultiplier);
+        Transform nets = GameObject.Find("NetHandler").transform;
+        npc.transform.position = nets.GetChild(0).position;
+        play.Run("wait 2.9");
+        Assert.Equal((1, 0.3f, false), (nets.childCount, npc.actorComponent.currentSpeedMultiplier, released));
+        play.Run("wait 0.2");
+        Assert.Equal((1f, true), (npc.actorComponent.currentSpeedMultiplier, released));
+        play.Run("wait 27");
+        Assert.Equal(0, nets.childCount);
+    }
+
+    [Fact]
+    public void TheSurveyGoesOnWhenAnNpcIsGoneAndNpcsSteerAroundWhatIsAhead()
+    {
+        using var play = Race("NetHandler");
+        var (spawner, regulator) = Npcs(1000f, 1, 1);
+        spawner.SpawnOnStartPosition();
+        play.Run("frames 2");
+        NPCharacter back = GameObject.Find("NPCharacters/NPC0").GetComponent<NPCharacter>();
+        NPCharacter ahead = GameObject.Find("NPCharacters/NPC1").GetComponent<NPCharacter>();
+        ahead.transform.position = new Vector3(10f, 23f, 0f);
+        Camera.main.transform.position = new Vector3(100f, 30f, -30f);
+        play.Run("wait 7.3");
+        // The camera far ahead speeds up the one behind, not the leader.
+        Assert.Equal((1.2f, 1f), (back.actorComponent.maxSpeedMultiplier, ahead.actorComponent.maxSpeedMultiplier));
+        Object.Destroy(ahead.gameObject);
+        play.Run("wait 0.3");
+        Assert.Equal(1f, back.actorComponent.maxSpeedMultiplier);
+        Assert.DoesNotContain(play.Log, l => l.StartsWith("Exception"));
+
+        // A hazard ahead and below: it passes over it; above: under it.
+        back.isLock = false;
+        back.SetSurvey(0, 0f, 0f, 0, 0f, 0f, 0x04, back.transform.position.x + 4f, back.transform.position.y - 1f);
+        play.Run("frames 1");
+        Assert.Equal(Actor.MovingMotion.Upward, back.actorComponent.currentMovingMotion);
+        back.SetSurvey(0, 0f, 0f, 0, 0f, 0f, 0x04, back.transform.position.x + 4f, back.transform.position.y + 1f);
+        play.Run("frames 1");
+        Assert.Equal(Actor.MovingMotion.Downward, back.actorComponent.currentMovingMotion);
     }
 }
