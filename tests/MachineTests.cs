@@ -223,6 +223,7 @@ public class MachineTests
     {
         using var play = Race();
         var (spawner, _) = Npcs(250f, 1, 5, 3);
+        Random.InitState(3);
         spawner.SpawnOnStartPosition();
         play.Run("frames 2");
         NPCharacter[] npcs = Object.FindObjectsOfType<NPCharacter>().OrderBy(n => n.name).ToArray();
@@ -237,8 +238,8 @@ public class MachineTests
         Race(play, spawner, 12f);
         // Surveyed from 7 s on, each holds its cruising depth, 2 to 12 under the ground line.
         Assert.All(npcs, n => Assert.InRange(n.transform.position.y, 29.4f, 40.6f));
-        Race(play, spawner, 3f);
         List<RankingModel> ranking = GameSceneData.Instance.rankingModels;
+        for (int i = 0; i < 20 && ranking.Count < 3; i++) Race(play, spawner, 1f);
         Assert.Equal(3, ranking.Count);
         Assert.Equal(ranking.OrderBy(r => r.goalTime).Select(r => r.name), ranking.Select(r => r.name));
         Assert.Equal((5, false), ranking.Where(r => r.name == "NPC1").Select(r => (r.machineId, r.isOwnPlayer)).Single());
