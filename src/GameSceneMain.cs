@@ -180,6 +180,8 @@ private void OnLateUpdate()
 		npcSpawnerManager.DebugSetUpField(npcNos, isDisableSpawn, goalPositionX);
 		this.mapModels = mapModels;
 		this.goalPositionX = goalPositionX;
+		gameData = GameSceneData.Instance;
+		gameData.goalPositionX = goalPositionX;
 		// The tagged goal marker is moved so the visible line matches the X that Update checks.
 		GameObject.FindWithTag("GoalPosition").transform.SetXPos(goalPositionX);
 		this.goalPrizeCoinSetting = goalPrizeCoin;

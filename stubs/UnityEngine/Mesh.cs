@@ -44,7 +44,10 @@ namespace UnityEngine
         public Matrix4x4 transform;
     }
 
-    public class Material : Object { }
+    public class Material : Object
+    {
+        public Color color = Color.white;
+    }
 
     public class MeshFilter : Component
     {
