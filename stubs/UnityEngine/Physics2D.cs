@@ -132,6 +132,17 @@ namespace UnityEngine
 
         public static Vector2 gravity = new Vector2(0f, -9.81f);
 
+        /// <summary>The project's layer collision matrix: the pairs of layers whose colliders never touch.</summary>
+        static readonly HashSet<(int, int)> ignoredLayers = new HashSet<(int, int)>();
+
+        static (int, int) LayerPair(int layer1, int layer2) => (System.Math.Min(layer1, layer2), System.Math.Max(layer1, layer2));
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) ignoredLayers.Add(LayerPair(layer1, layer2));
+            else ignoredLayers.Remove(LayerPair(layer1, layer2));
+        }
+
         static Physics2D()
         {
             PlayerLoop.FixedStepped += Step;
@@ -152,7 +163,8 @@ namespace UnityEngine
             {
                 for (int j = i + 1; j < active.Length; j++)
                 {
-                    if ((attached[i] == null && attached[j] == null) || attached[i] == attached[j] || !Overlap(active[i], active[j])) continue;
+                    if ((attached[i] == null && attached[j] == null) || attached[i] == attached[j]
+                        || ignoredLayers.Contains(LayerPair(active[i].gameObject.layer, active[j].gameObject.layer)) || !Overlap(active[i], active[j])) continue;
                     touching.Add(active[i].GetInstanceID() < active[j].GetInstanceID() ? (active[i], active[j]) : (active[j], active[i]));
                 }
             }
