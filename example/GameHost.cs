@@ -193,7 +193,8 @@ public class GameHost
     static bool Type(GameObject go, string text)
     {
         InputField field = go.GetComponent<InputField>();
-        if (field == null) return false;
+        // Otherwise the IMGUI text fields that the object's scripts draw take the text.
+        if (field == null) return GUI.Type(go, text);
         field.text = text;
         field.onEndEdit.Invoke(text);
         return true;

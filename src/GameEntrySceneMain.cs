@@ -1,12 +1,11 @@
 using MonobitEngine;
-using MonobitEngineBase;
 using UnityEngine;
 
 /// <summary>
 /// Lobby scene that spawns this player's networked entry character, lists every player's character,
 /// and leaves the scene when the room is left or closed.
 /// </summary>
-public class GameEntrySceneMain : MonoBehaviour
+public class GameEntrySceneMain : UnityEngine.MonoBehaviour
 {
     private UI.UIMultiUserDataViewManager multiUserDataManager = null;
     private readonly Vector3 RenderModelPositionOffset = new Vector3(20, 0, 0);

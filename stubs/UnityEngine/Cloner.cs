@@ -117,7 +117,7 @@ namespace UnityEngine
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (IsCollection(t)) return (!t.IsArray || t.GetArrayRank() == 1) && IsSerializable(ElementType(t));
-            if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface) return false;
+            if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t == typeof(object)) return false;
             return t.IsValueType && t.Namespace == "UnityEngine" || t.GetCustomAttribute<SerializableAttribute>() != null;
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (GUI, GUILayout): nothing is laid out or drawn. The
 // labels, boxes and button captions of each frame's OnGUI are recorded for the host's show command,
 // and a Button returns true once when the host has clicked its caption; a HorizontalSlider returns the
-// value that the host has set on the object drawing it.
+// value that the host has set on the object drawing it, and a TextField the text typed into it.
 using System;
 using System.Collections.Generic;
 
@@ -38,6 +38,8 @@ namespace UnityEngine
         static string clicked;
         static readonly HashSet<GameObject> sliders = new HashSet<GameObject>();
         static readonly Dictionary<GameObject, float> slid = new Dictionary<GameObject, float>();
+        static readonly HashSet<GameObject> textFields = new HashSet<GameObject>();
+        static readonly Dictionary<GameObject, string> typed = new Dictionary<GameObject, string>();
 
         internal static Component drawing;
         public static GUISkin skin { get; private set; } = new GUISkin();
@@ -64,6 +66,24 @@ namespace UnityEngine
             return slid.TryGetValue(drawer, out float set) ? Mathf.Clamp(set, Mathf.Min(left, right), Mathf.Max(left, right)) : value;
         }
 
+        /// <summary>Host API: the text fields that this object drew in the last frame hold the text in
+        /// the next; false when it drew none.</summary>
+        public static bool Type(GameObject drawer, string text)
+        {
+            if (!textFields.Contains(drawer)) return false;
+            typed[drawer] = text;
+            return true;
+        }
+
+        internal static string TextField(string text)
+        {
+            GameObject drawer = drawing.gameObject;
+            textFields.Add(drawer);
+            if (typed.TryGetValue(drawer, out string set)) text = set;
+            Record(text);
+            return text;
+        }
+
         internal static void Record(string text)
         {
             if (!string.IsNullOrEmpty(text)) shown.Add(new KeyValuePair<Component, string>(drawing, text));
@@ -81,6 +101,7 @@ namespace UnityEngine
         {
             shown.Clear();
             sliders.Clear();
+            textFields.Clear();
         }
 
         internal static void EndFrame()
@@ -88,6 +109,7 @@ namespace UnityEngine
             if (clicked != null) Debug.LogWarning("No IMGUI button '" + clicked + "' was shown.");
             clicked = null;
             slid.Clear();
+            typed.Clear();
         }
 
         internal static void Reset()
@@ -95,6 +117,8 @@ namespace UnityEngine
             shown.Clear();
             sliders.Clear();
             slid.Clear();
+            textFields.Clear();
+            typed.Clear();
             clicked = null;
             skin = new GUISkin();
         }
@@ -118,6 +142,6 @@ namespace UnityEngine
         public static void Label(string text, params GUILayoutOption[] options) => GUI.Record(text);
         public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) => GUI.Slider(value, leftValue, rightValue);
-        public static string TextField(string text, params GUILayoutOption[] options) => text;
+        public static string TextField(string text, params GUILayoutOption[] options) => GUI.TextField(text);
     }
 }
