@@ -138,10 +138,10 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
         // ドロップダウンメニューにコースを追加
         this.DD_CouseSelect.ClearOptions();
         List<string> cousrItems = new List<string>();
-        foreach(MapModel model in this.debugSettingComponent.MapModels)
+        foreach(MapModel model in this.debugSettingComponent.MapModels.Where((m, i) => i % 2 == 0))
         {
-            // Dropdown entries follow MapModels order, and that index is what gets doubled into
-            // the course id.
+            // One entry per course (every other MapModel), and that index is what gets doubled
+            // into the course id.
             cousrItems.Add(model.terrainAndMapObjectsNumber.ToString());
         }
 

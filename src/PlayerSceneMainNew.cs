@@ -125,15 +125,15 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
     }
 
     /// <summary>
-    /// Options are the terrainAndMapObjectsNumber of each MapModel in list order, so a dropdown
-    /// index maps to a MapModels index.
+    /// Options are the terrainAndMapObjectsNumber of the first MapModel of each course (each
+    /// course spans two entries), so dropdown index i is course i * 2.
     /// </summary>
     private void SetupCourseSelectDropdown() {
         DD_CouseSelect.ClearOptions();
         List<string> list = new List<string>();
         MapModel map;
         MapModel[] maps = debugSettingComponent.MapModels;
-        for (int i = 0; i < maps.Length; i++) {
+        for (int i = 0; i < maps.Length; i += 2) {
             map = maps[i];
             list.Add(map.terrainAndMapObjectsNumber.ToString());
         }
@@ -596,6 +596,7 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
 
         // The course id is twice the dropdown index, e.g. index 1 gives course 2.
         GlobalData.Instance.CurrentSelectCourse = DD_CouseSelect.value * 2;
+        GlobalData.Instance.GoalDistance = GlobalData.Instance.CurrentSelectCourse == 2 ? 6800 : 2500;
 
         // Spawns the preview before the machine stats are refreshed, then shows the machine menu.
         CreateMachineSelectModel();

@@ -6,7 +6,7 @@ using MonobitEngine;
 /// The Android back key (read as Escape) opens the quit popup; other platforms never show it from
 /// here.
 /// </summary>
-public class UIPopupController : MonoBehaviour
+public class UIPopupController : UnityEngine.MonoBehaviour
 {
     [SerializeField]
     GameObject popupRoot;

@@ -36,7 +36,7 @@ public class OptionTests
             Assert.Contains("Log: OpenURL http://studio.example/privacy.html", play.Log);
 
             play.Run("click UIRoot/Menu/Back", "wait 1.5");
-            Assert.Equal(UnityConstants.Scenes.SceneBridgeScene, Play.Scene);
+            Assert.Equal(UnityConstants.Scenes.PlayerSceneNew, Play.Scene);
             play.Host.Quit();
         }
         using (var again = new Play(UnityConstants.Scenes.OptionScene, file))

@@ -24,8 +24,7 @@ public class TitleTests
         Assert.Equal(UnityConstants.Scenes.TitleScene, Play.Scene);
         Assert.True(FadeAlpha > 0.4f && FadeAlpha < 0.6f);
         play.Run("wait 1");
-        Assert.Equal(UnityConstants.Scenes.SceneBridgeScene, Play.Scene);
-        Assert.Contains("Error: Scene with build index 1 is not registered in this host; the scene stays.", play.Log);
+        Assert.Equal(UnityConstants.Scenes.PlayerSceneNew, Play.Scene);
     }
 
     [Fact]

@@ -23,8 +23,8 @@ namespace MonobitEngineBase
         public static bool isHost { get; protected set; }
 
         /// <summary>A copy of the prefab owned by the local client.</summary>
-        public static UnityEngine.GameObject Instantiate(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation, int group, object[] data) =>
-            Spawn(prefabName, position, rotation, data, LocalPlayerId, true);
+        public static UnityEngine.GameObject Instantiate(string path, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation, int group, object[] instantiationData) =>
+            Spawn(path, position, rotation, instantiationData, LocalPlayerId, true);
 
         /// <summary>A copy of the prefab owned by the room, run by the host.</summary>
         public static UnityEngine.GameObject InstantiateSceneObject(string prefabName, UnityEngine.Vector3 position, UnityEngine.Quaternion rotation, int group, object[] data) =>

@@ -41,6 +41,7 @@ public class UIDragScrollView : MonoBehaviour
 public class UITexture : UIWidget
 {
     public Texture mainTexture;
+    public Rect uvRect = new Rect(0f, 0f, 1f, 1f);
 }
 
 public class UIRoot : MonoBehaviour

@@ -71,6 +71,9 @@ namespace UnityEngine
             enteredTime = Time.time - normalizedTime * states[index].length;
         }
 
+        /// <summary>Enters the named state from its start (no blending here).</summary>
+        public void CrossFade(string stateName, float transitionDuration) => Play(stateName, 0, 0f);
+
         void OnEnable()
         {
             current = 0;

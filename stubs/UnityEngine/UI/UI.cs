@@ -1,5 +1,5 @@
 // Stand-in for uGUI (UnityEngine.UI): Image, RawImage, Text, Button, Toggle, Slider, InputField,
-// and Dropdown. Nothing is drawn; their events fire as Unity's do when the host clicks,
+// Dropdown and the Canvas. Nothing is drawn; their events fire as Unity's do when the host clicks,
 // types, chooses or slides.
 using System;
 using System.Collections.Generic;
@@ -136,5 +136,14 @@ namespace UnityEngine.UI
         {
             options.AddRange(texts.Select(t => new OptionData(t)));
         }
+    }
+}
+
+namespace UnityEngine
+{
+    /// <summary>uGUI's Canvas (UnityEngine namespace): the camera-space plane distance is only held.</summary>
+    public class Canvas : Behaviour
+    {
+        public float planeDistance = 100f;
     }
 }
