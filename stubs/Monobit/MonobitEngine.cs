@@ -70,7 +70,8 @@ namespace MonobitEngine
         public int viewID;
         public int ownerId;
         public bool isMine = true;
-        public object[] instantiationData;
+        // Not serialized: a plain copy of the prefab has none (null), as in the engine.
+        [System.NonSerialized] public object[] instantiationData;
 
         /// <summary>Calls the [MunRPC] method of that name on this object's scripts.</summary>
         public void RPC(string methodName, MonobitTargets target, params object[] args)
