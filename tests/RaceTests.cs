@@ -95,6 +95,20 @@ public class RaceTests
     }
 
     [Fact]
+    public void ThePlayerFarBehindTheLeaderGetsAHigherTopSpeedUntilItCloses()
+    {
+        using var play = Race();
+        PlayerDistanceModel distances = GameSceneData.Instance.playerDistanceModel;
+        EntityCharacter leader = GameSceneData.Instance.allCharacters.First(c => c != Player);
+        leader.transform.position = Player.transform.position + Vector3.right * (distances.startDistance + 10f);
+        play.Run("frames 2");
+        Assert.Equal(distances.upRatio, Player.actorComponent.maxSpeedMultiplier);
+        leader.transform.position = Player.transform.position + Vector3.right * (distances.endDistance - 10f);
+        play.Run("frames 2");
+        Assert.Equal(1f, Player.actorComponent.maxSpeedMultiplier);
+    }
+
+    [Fact]
     public void AnItemFromTheHudFiresAMissileAtARivalAndCenterDivesBackLockingTheInput()
     {
         using var play = Race();
