@@ -24,13 +24,12 @@ public class EditableMapObjectManager : EntityMapObjectManager
         }
         placedObjects.Clear();
 
-        var json = Resources.Load<TextAsset>(string.Format(MySetting.MapObjectJsonPathFormat.Replace(".json", ""), terrainAndMapObjectsNumber));
-        if (json == null)
+        var mapObjectModel = JsonUtilityWrapper.LoadFromJson<MapObjectModel>(string.Format(MySetting.MapObjectJsonPathFormat, terrainAndMapObjectsNumber));
+        if (mapObjectModel.objectModels == null)
         {
             Debug.LogWarning("no map objects for map " + terrainAndMapObjectsNumber);
             return;
         }
-        var mapObjectModel = JsonUtility.FromJson<MapObjectModel>(json.text);
         for (int i = 0; i < mapObjectModel.objectModels.Length; i++)
         {
             var model = mapObjectModel.objectModels[i];
