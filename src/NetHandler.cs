@@ -4,8 +4,9 @@ using UnityEngine;
 
 /// <summary>
 /// Nets from a pool. UseNet lays a net where its user is; the first other machine to touch it is
-/// caught (onHitCharacter) and the net goes, or it goes after its time on the terrain. PlaceNetAsFx shows a net in its capture look on a captured character,
-/// following it; UnPlaceNetAsFx gives it back to the pool. Without a handler in the scene there is
+/// caught (onHitCharacter) and the net goes, or it goes after its time on the terrain.
+/// PlaceNetAsFx shows a net in its capture look on a captured character, following it;
+/// UnPlaceNetAsFx gives it back to the pool. Without a handler in the scene there is
 /// no net to show.
 /// </summary>
 public class NetHandler : MonoBehaviour
@@ -79,8 +80,7 @@ public class NetHandler : MonoBehaviour
         {
             return;
         }
-        net.disposable.SafeDispose();
-        instance.objectPoolService.ReleaseGameObject(net.gameObject);
+        instance.ReleaseNet(net);
     }
 
     void Awake()
