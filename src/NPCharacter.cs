@@ -105,6 +105,13 @@ public class NPCharacter : EntityCharacter
         }
     }
 
+    protected override void Awake()
+    {
+        base.Awake();
+        var npcsRootGobj = GameObject.FindWithTag("NPCharacterRoot");
+        if (null != npcsRootGobj) { transform.parent = npcsRootGobj.transform; }
+    }
+
     public override bool ManagedUpdate()
     {
         if (NetworkService.isConnect && !MonobitEngineBase.MonobitNetwork.isHost) { return false; }

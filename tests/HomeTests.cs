@@ -175,6 +175,27 @@ public class HomeTests
     }
 
     [Fact]
+    public void TheHostsOnlineRaceUnlocksItsNpcsWhichDriveAheadAndAreRankedAtTheGoal()
+    {
+        using var play = Home();
+        CreateRoom(play, "Mine");
+        play.Run("click " + Stages + "ButtonStart", "click " + Machines + "ButtonStart");
+        GlobalData.Instance.GoalDistance = 60f;
+        play.Run("click " + Room + "FrontUIPanel/ButtonStart", "wait 5");
+        Assert.Equal((UnityConstants.Scenes.GameScene, true), (Play.Scene, NetworkService.isConnect));
+        NPCharacter[] npcs = Object.FindObjectsOfType<NPCharacter>();
+        Assert.Equal(7, npcs.Length);
+        float startX = npcs[0].transform.position.x;
+
+        play.Run("wait 9");
+        Assert.All(npcs, n => Assert.True(!n.isLock && n.transform.position.x > startX + 5f));
+        var ranking = GameSceneData.Instance.rankingModels;
+        // Online the room's course sets the goal at 2500.
+        for (int i = 0; i < 30 && ranking.Count(r => !r.isOwnPlayer) < 7; i++) play.Run("wait 5");
+        Assert.Equal(npcs.Select(n => n.name).OrderBy(n => n), ranking.Where(r => !r.isOwnPlayer).Select(r => r.name).OrderBy(n => n));
+    }
+
+    [Fact]
     public void TheLobbyCountsDownOnlyOnceEveryOtherPlayerIsReady()
     {
         using var play = Home();
