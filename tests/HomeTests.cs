@@ -180,7 +180,6 @@ public class HomeTests
         using var play = Home();
         CreateRoom(play, "Mine");
         play.Run("click " + Stages + "ButtonStart", "click " + Machines + "ButtonStart");
-        GlobalData.Instance.GoalDistance = 60f;
         play.Run("click " + Room + "FrontUIPanel/ButtonStart", "wait 5");
         Assert.Equal((UnityConstants.Scenes.GameScene, true), (Play.Scene, NetworkService.isConnect));
         NPCharacter[] npcs = Object.FindObjectsOfType<NPCharacter>();
