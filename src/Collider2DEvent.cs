@@ -83,9 +83,8 @@ public class Collider2DEvent : MonoBehaviour
 
     void OnCommonExit2D(Collider2D other)
     {
-        // The count is reset rather than decremented, so any single exit makes IsColliding false
-        // however many enters preceded it.
-        commonEnterCount = 0;
+        // One exit a contact, so IsColliding stays true while another contact goes on.
+        commonEnterCount--;
 
         onCommonExit.Call(other);
     }

@@ -28,7 +28,7 @@ public abstract class Disposable : IDisposable
             return;
         }
 
-        if (isFromFinalizer)
+        if (!isFromFinalizer)
         {
             DisposeManaged();
         }

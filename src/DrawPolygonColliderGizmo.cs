@@ -16,7 +16,7 @@ public class DrawPolygonColliderGizmo : MonoBehaviour
         while (--pathCount >= 0)
         {
             // Allocates a new mesh for each path on every gizmo draw, which is the cost the Awake
-            // warning refers to.
+            // warning refers to; it is destroyed once drawn.
             Mesh mesh = new Mesh();
             Vector2[] path = collider.GetPath(pathCount);
             Vector3[] vert3 = new Vector3[path.Length];
@@ -35,6 +35,7 @@ public class DrawPolygonColliderGizmo : MonoBehaviour
             mesh.triangles = triangle;
             mesh.RecalculateNormals();
             Gizmos.DrawMesh(mesh);
+            DestroyImmediate(mesh);
         }
     }
 }

@@ -195,6 +195,7 @@ public abstract class EntityCharacter : ManagedUpdateMonobitBehaviour
             .Append(transform.DOScale(1f, 1f))
             .OnKill(() => { isBig = false; })
             .OnComplete(() => { isBig = false; })
+            .SetTarget(transform)
             .Play();
         return true;
     }

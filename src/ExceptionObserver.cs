@@ -30,8 +30,6 @@ public class ExceptionObserver : MonoBehaviour
                 Debug.Log(formattedInfo);
                 // Kept to 1024 characters at most.
                 formattedInfo = (null != formattedInfo && formattedInfo.Length > 1024) ? formattedInfo.Substring(0, 1024) : formattedInfo;
-                // Freezes scaled time so the game stops behind the error screen.
-                Time.timeScale = 0;
                 break;
             case LogType.Log:
                 break;
@@ -57,6 +55,10 @@ public class ExceptionObserver : MonoBehaviour
         // Nothing is drawn until an exception has been captured.
         if (null != formattedInfo)
         {
+            // Freezes scaled time so the game stops behind the error screen; set here, on the
+            // main thread.
+            Time.timeScale = 0;
+
             // The style and the original label font size are captured once and reused on later
             // frames.
             if (null == currentStyle)

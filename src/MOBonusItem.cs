@@ -67,6 +67,8 @@ public class MOBonusItem : MO
 	void DeployItemsSequencially()
 	{
 		int getCount = 0;
+		// A second hit restarts the release; the earlier timer stops here.
+		disposable.SafeDispose();
 		disposable =UniRx.Observable.Interval(TimeSpan.FromSeconds(this.interval))
 			.Subscribe
 			(

@@ -242,14 +242,14 @@ public class NPCRegulator : ManagedUpdateMonobitBehaviour
             if (PsndPos < 0) { break; }
             // The value runs from after "x": up to the next comma. A value that is the last field
             // before a closing brace would include the brace and make float.Parse throw.
-            // float.Parse also uses the current culture's decimal separator.
+            // The values are read with the invariant culture's '.' separator, whatever the locale.
             string stgX = TerrainData.Substring(PsndPos + 4, TerrainData.IndexOf(",", PsndPos) - PsndPos - 4);
 
             PsndPos = TerrainData.IndexOf("\"y\":", PsndPos);
             if (PsndPos < 0) { break; }
             string stgY = TerrainData.Substring(PsndPos + 4, TerrainData.IndexOf(",", PsndPos) - PsndPos - 4);
 
-            float[] wrkTra = new float[2] { float.Parse(stgX), float.Parse(stgY) };
+            float[] wrkTra = new float[2] { float.Parse(stgX, System.Globalization.CultureInfo.InvariantCulture), float.Parse(stgY, System.Globalization.CultureInfo.InvariantCulture) };
             AvoidTraps.Add(wrkTra);
         }
     }

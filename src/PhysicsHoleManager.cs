@@ -83,9 +83,9 @@ public class PhysicsHoleManager : MonoBehaviour
     public IEnumerator WillFillHole(PhysicsHole hitHole, Vector3 worldPosition, float radius, float delay)
     {
         yield return new WaitForSeconds(delay);
-        // The collider may have been recycled during the delay, so the span is checked again
-        // before refilling.
-        if (worldPosition.x < physicsHoles[0].transform.position.x || worldPosition.x > physicsHoles[physicsHoleCountMinusOne].transform.position.x + colliderWidth)
+        // The collider may have been recycled during the delay, so its own span (with the refill
+        // radius, for holes across a seam) is checked again before refilling.
+        if (worldPosition.x < hitHole.transform.position.x - radius || worldPosition.x > hitHole.transform.position.x + colliderWidth + radius)
         {
             yield break;
         }

@@ -120,9 +120,9 @@ public abstract class Terrain2D : MonoBehaviour
 
     public int GetCurveSegmentCount(int index)
     {
-        // Truncates, so a curve shorter than segmentsLength gets 0 segments and callers then
-        // divide by zero. Example: length 7.5 with segmentsLength 2 gives 3.
-        return (int) (GetCurveLength(index) / segmentsLength);
+        // Truncates, with at least one segment, so a curve shorter than segmentsLength still
+        // divides by a whole segment. Example: length 7.5 with segmentsLength 2 gives 3.
+        return Mathf.Max(1, (int) (GetCurveLength(index) / segmentsLength));
     }
 
     public Vector3 GetCurveLowestPoint(int index)
@@ -381,7 +381,12 @@ public abstract class Terrain2D : MonoBehaviour
         // The mesh is destroyed on its own, since destroying the GameObject does not free a mesh
         // asset that was built in code.
         if (go != null)
-            DestroyObject(go.GetComponent<MeshFilter>().sharedMesh);
+        {
+            if (isImmediate)
+                UnityEngine.Object.DestroyImmediate(go.GetComponent<MeshFilter>().sharedMesh);
+            else
+                DestroyObject(go.GetComponent<MeshFilter>().sharedMesh);
+        }
         else
         {
             Debug.Log(chunkObject.transform.parent);
@@ -889,9 +894,9 @@ public abstract class Terrain2D : MonoBehaviour
             : front.sharedOffsetMaterial;
 
         var meshCollider = meshTransform.GetComponent<MeshCollider>();
-        // Clearing the old collider mesh wipes the pooled chunk's previous mesh before it is
+        // Destroying the old collider mesh frees the pooled chunk's previous mesh before it is
         // replaced.
-        if (meshCollider.sharedMesh != null) meshCollider.sharedMesh.Clear();
+        if (meshCollider.sharedMesh != null) UnityEngine.Object.Destroy(meshCollider.sharedMesh);
         meshCollider.sharedMesh = mesh;
 
 

@@ -361,8 +361,13 @@ public class MachineTests
     {
         using var play = Race("NetHandler");
         var (spawner, regulator) = Npcs(1000f, 1, 1);
+        // The traps of course 2010 are read on a phone set to a comma-decimal language.
+        new GameObject("Terrain2010(Clone)").transform.SetParent(regulator.TerrainsParent.transform);
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         spawner.SpawnOnStartPosition();
         play.Run("frames 2");
+        System.Globalization.CultureInfo.CurrentCulture = culture;
         NPCharacter back = GameObject.Find("NPCharacters/NPC0").GetComponent<NPCharacter>();
         NPCharacter ahead = GameObject.Find("NPCharacters/NPC1").GetComponent<NPCharacter>();
         ahead.transform.position = new Vector3(10f, 23f, 0f);
@@ -382,6 +387,12 @@ public class MachineTests
         Assert.Equal(Actor.MovingMotion.Upward, back.actorComponent.currentMovingMotion);
         back.SetSurvey(0, 0f, 0f, 0, 0f, 0f, 0x04, back.transform.position.x + 4f, back.transform.position.y + 1f);
         play.Run("frames 1");
+        Assert.Equal(Actor.MovingMotion.Downward, back.actorComponent.currentMovingMotion);
+
+        // Just under and before the map's first trap (240.8, 26.8), found by the survey, it dives
+        // under it, where its cruising depth would take it up.
+        back.transform.position = new Vector3(236f, 26f, 0f);
+        play.Run("wait 0.2");
         Assert.Equal(Actor.MovingMotion.Downward, back.actorComponent.currentMovingMotion);
     }
 }

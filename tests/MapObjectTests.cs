@@ -104,6 +104,19 @@ public class MapObjectTests
         Touch(play, player, coins[0]);
         Assert.Equal(new[] { "item item_one" }, heard);
         Assert.False(coins[0].gameObject.activeInHierarchy);
+
+        // Two racers hit it in the same step; deployed again and hit once more, it lets its coins
+        // out again.
+        switcher.editableMapObjectManager.DeployFirstObjects();
+        Transform other = Racer("Player");
+        player.position = other.position = bonus.transform.position;
+        play.Run("frames 2");
+        player.position = other.position = new Vector3(-500f, -500f, 0f);
+        play.Run("wait 2");
+        switcher.editableMapObjectManager.DeployFirstObjects();
+        Touch(play, player, bonus);
+        play.Run("wait 1.6");
+        Assert.All(coins, c => Assert.True(c.gameObject.activeInHierarchy));
     }
 
     [Fact]

@@ -146,6 +146,18 @@ public class RaceWorldTests
         play.Run("frames 1");
         Assert.True(Solid(19.5f, 35f) && Solid(20.5f, 35f));
 
+        // A ground sensor driving over the seam touches both segments, then the second alone.
+        var sensor = new GameObject("Sensor");
+        sensor.AddComponent<Rigidbody2D>().gravityScale = 0f;
+        sensor.AddComponent<CircleCollider2D>().radius = 0.5f;
+        var ground = sensor.AddComponent<Collider2DEvent>();
+        sensor.transform.position = new Vector3(20f, 35f, 0f);
+        play.Run("frames 2");
+        sensor.transform.position = new Vector3(25f, 35f, 0f);
+        play.Run("frames 2");
+        Assert.True(ground.IsColliding);
+        Object.Destroy(sensor);
+
         strip.MakeHole(new Vector3(19.5f, 35f, 0f), 2f, 1f);
         play.Run("frames 4");
         Assert.False(Solid(19.5f, 35f) || Solid(20.5f, 35f));

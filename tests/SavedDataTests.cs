@@ -54,4 +54,20 @@ public class SavedDataTests
         }
         System.IO.File.Delete(file);
     }
+
+    /// <summary>A Disposable, as GlobalData and SaveDataManager are, with a managed part.</summary>
+    sealed class Held : Disposable
+    {
+        public int managedFreed;
+        protected override void DisposeManaged() => managedFreed++;
+    }
+
+    [Fact]
+    public void DisposeFreesTheManagedPartOnce()
+    {
+        var held = new Held();
+        held.Dispose();
+        held.Dispose();
+        Assert.Equal(1, held.managedFreed);
+    }
 }
