@@ -282,11 +282,11 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
                         MonobitNetwork.room.open = false;
                     }
                 }
-                else
+                else if (MonobitNetwork.isHost)
                 {
                     var param = new Hashtable();
                     param["t"] = countdown_time.ToString();
-                    // Until then the remaining time and a random course are republished every
+                    // Until then the host republishes the remaining time and a random course every
                     // second, so each tick may offer a different course.
                     var randomCouses = MySetting.SelectableCouse.OrderBy((i) => System.Guid.NewGuid()).Take(1).ToArray();
                     param["rc"] = randomCouses[0];

@@ -60,6 +60,11 @@ public class GlobalData : Disposable
     {
         this.DebugJsonURLMachineParams.Clear();
         this.DebugJsonURLCameraParams = null;
+        this.DebugJsonURLGear0Params = null;
+        this.DebugJsonURLGear3Params = null;
+        this.DebugJsonURLGear5Params = null;
+        this.DebugJsonURLGearAccelTerrainAdjParams = null;
+        this.DebugJsonURLGearAccelSpeedAdjParams = null;
     }
 
     /// <summary>

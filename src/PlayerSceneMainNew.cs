@@ -424,17 +424,19 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
             isLock = false;
             return;
         }
-        // Outside free battle the "_FREE_" name is refused, because free battle rooms are found by
-        // that prefix.
-        if (!GlobalData.Instance.isFreeBattle && roomName.Equals("_FREE_")) {
+        // Outside free battle a name starting with "_FREE_" is refused, because free battle rooms
+        // are found by that prefix.
+        if (!GlobalData.Instance.isFreeBattle && roomName.StartsWith("_FREE_")) {
             Debug.Log("違うルーム名を入力してください。");
             isLock = false;
             return;
         }
 
-        // Throws if a connection is already in a room, rather than creating a second one.
+        // Throws if a connection is already in a room, rather than creating a second one; the
+        // lock is cleared first, so a later tap can try again.
         if (NetworkService.isConnect && MonobitNetwork.inRoom)
         {
+            isLock = false;
             throw new UnityException("already in the room " + MonobitNetwork.room.name);
         }
         MonobitNetwork.playerName = GlobalData.Instance.PlayerName;
@@ -557,6 +559,7 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
         }
 
         if (NetworkService.isConnect && MonobitNetwork.inRoom) {
+            isLock = false;
             throw new UnityException("already in the room " + MonobitNetwork.room.name);
         }
         MonobitNetwork.playerName = GlobalData.Instance.PlayerName;

@@ -91,6 +91,11 @@ public class HomeTests
         Assert.Contains("NetworkService (IMGUI): CreateRoomFailed", play.Run("show"));
         Assert.Equal(UnityConstants.Scenes.PlayerSceneNew, Play.Scene);
         play.Run("gui OK");
+        // A room still held refuses the tap; once it is left, the next tap goes through.
+        MonobitNetwork.JoinRoom("Taken", "");
+        CreateRoom(play, "Mine", "pw");
+        Assert.Equal(UnityConstants.Scenes.PlayerSceneNew, Play.Scene);
+        MonobitNetwork.LeaveRoom();
         CreateRoom(play, "Mine", "pw");
         Assert.Equal(UnityConstants.Scenes.GameEntrySceneNew, Play.Scene);
         Assert.Equal(("Mine", true), (MonobitNetwork.room.name, MonobitNetwork.isHost));
@@ -104,7 +109,13 @@ public class HomeTests
         play.Run("otherplayer Bob RoomB secret", "click UIRoot/UIMyRoom/Button1", $"type {Guest}InputRoomName RoomX",
             $"type {Guest}InputPasswd secret", $"click {Guest}ButtonDecision");
         Assert.Contains("NetworkService (IMGUI): CreateRoomFailed", play.Run("show"));
-        play.Run("gui OK", $"type {Guest}InputRoomName RoomB", $"click {Guest}ButtonDecision", "wait 3");
+        play.Run("gui OK");
+        // A room still held refuses the tap; once it is left, the next tap goes through.
+        MonobitNetwork.JoinRoom("RoomB", "secret");
+        play.Run($"type {Guest}InputRoomName RoomB", $"click {Guest}ButtonDecision");
+        Assert.Equal(UnityConstants.Scenes.PlayerSceneNew, Play.Scene);
+        MonobitNetwork.LeaveRoom();
+        play.Run($"click {Guest}ButtonDecision", "wait 3");
         Assert.Equal(UnityConstants.Scenes.GameEntrySceneNew, Play.Scene);
         Assert.Equal(("RoomB", false), (MonobitNetwork.room.name, MonobitNetwork.isHost));
         Assert.True(Active("UIRoot/UIMachineSelect"));
@@ -120,7 +131,7 @@ public class HomeTests
         Assert.Equal(UnityConstants.Scenes.GameEntrySceneNew, Play.Scene);
         Assert.Equal(("_FREE_", 2), (MonobitNetwork.room.name, MonobitNetwork.room.playerCount));
         play.Run("wait 2", "click " + Machines + "ButtonStart");
-        Assert.Equal("28", MonobitNetwork.room.customParameters["t"]);
+        Assert.Null(MonobitNetwork.room.customParameters["t"]);
         Assert.Equal("00:28", Play.Find<UILabel>(Room + "FrontUIPanel/Countdown/LabelTime").text);
         play.Run("wait 27");
         Assert.Equal(UnityConstants.Scenes.GameEntrySceneNew, Play.Scene);

@@ -269,7 +269,11 @@ public class RaceScreenTests
         data.goalPositionX = 2500f;
         data.AddItem((int)eRaceItem.missile);
         data.AddItem((int)eRaceItem.giant);
+        // Pushed before the scene data has its player, it shows once the player is there.
+        data.player = null;
         UIHandler.Push(eUI.game_main_hud);
+        play.Run("frames 1");
+        data.player = player;
         data.coinProperty.Value = 12;
         string shown = play.Run("frames 2", "show");
         Assert.Contains("game_main_hud/Coin/Label: 12", shown);

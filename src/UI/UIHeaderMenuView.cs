@@ -40,6 +40,8 @@ namespace UI
 
 		public override void Show(params object[] input) {
 			var param = input[0] as Model;
+			// A Show without Hide (Redraw) ends the earlier subscriptions first.
+			disposables.SafeDispose();
 			disposables = new CompositeDisposable();
 
 			//Name
@@ -104,9 +106,10 @@ namespace UI
 
 		/// <summary>
 		/// Formats seconds as mm:ss. The hours are computed but not shown, so 3725 seconds displays
-		/// as 02:05. Seconds keep their fraction until the format rounds them.
+		/// as 02:05. Seconds are rounded first, so 59.6 seconds shows as 01:00.
 		/// </summary>
 		public string TimeHMS(float ss){
+			ss       = (int)(ss + 0.5f);
 			float h  = ss / 3600;
 			ss       = ss % 3600;
 			float mm = (int)(ss / 60);

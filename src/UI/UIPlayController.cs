@@ -22,7 +22,7 @@ namespace UI
             gameData = GameSceneData.Instance;
             player = gameData.player;
 
-            while( player == null ) yield return null;
+            while( (player = gameData.player) == null ) yield return null;
 
             view.Show(new UIPlayView.Model
             {

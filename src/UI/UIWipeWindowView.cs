@@ -92,7 +92,9 @@ namespace UI
         }
         
         private void OnDestroy()
-        {}
+        {
+            Destroy(renderTexture);
+        }
         
         /// <summary>
         /// Adding velocity times frame time to the texture offset makes the net scroll with the
