@@ -1,9 +1,8 @@
 using System;
-using strings = System.String;
 
 [Serializable]
 public struct RankingModel {
-    public strings name;
+    public string name;
     public int goalTime;
     public bool isOwnPlayer;
     public int machineId;
