@@ -182,7 +182,7 @@ public class SaveDataManager : Disposable
             return PlayerPrefs.GetInt(KEY_LIFE);
         }
         // A new player starts with 6 lives.
-        return 6;
+        return MySetting.DefaultLifeNum;
     }
 
     public void SaveAll()
