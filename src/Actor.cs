@@ -328,14 +328,14 @@ public class Actor : ManagedUpdateMonobitBehaviour
 	{
 		if (this.currentMovingMotion == MovingMotion.Upward && !this.isMoreThanEqualGround)
 		{
-			if (this.groundEventPhysics.transform.position.y > (42f - this.cacheGroundPhysicsRadius))
+			if (this.groundEventPhysics.transform.position.y > (MySetting.TerrainTopBorder - this.cacheGroundPhysicsRadius))
 			{
 				// 0 when the ground probe is one scaled radius above 42, 1 when one below. At
 				// exactly 42 this gives 0.5, so flight time is 0.75 s and gravity ramps up over
 				// 1.5 s.
 				cacheRatio = Mathf.InverseLerp(
-					42f + this.cacheGroundPhysicsRadius * this.transform.localScale.y,
-					42f - this.cacheGroundPhysicsRadius * this.transform.localScale.y,
+					MySetting.TerrainTopBorder + this.cacheGroundPhysicsRadius * this.transform.localScale.y,
+					MySetting.TerrainTopBorder - this.cacheGroundPhysicsRadius * this.transform.localScale.y,
 					this.groundEventPhysics.transform.position.y
 				);
 				flyOutDuration = JumpDuration * cacheRatio;
@@ -365,7 +365,7 @@ public class Actor : ManagedUpdateMonobitBehaviour
 		// hard stop once the probe is 30 above the line.
 		if (
 			(this.isJumping && this.flyOutDuration < 0 && !this.groundEventPhysics.IsColliding)
-			|| (this.groundEventPhysics.transform.position.y > 42f + 30)
+			|| (this.groundEventPhysics.transform.position.y > MySetting.TerrainTopBorder + 30)
 		)
 		{
 			Debug.Log("jump at the top " + this.isJumping + ", " + this.groundEventPhysics.IsColliding);
@@ -381,10 +381,10 @@ public class Actor : ManagedUpdateMonobitBehaviour
 		{
 			// Keeps the racer from sinking back below the ground line while it is above ground and
 			// not jumping.
-			if (this.groundEventPhysics.transform.position.y < (42f + this.cacheGroundPhysicsRadius))
+			if (this.groundEventPhysics.transform.position.y < (MySetting.TerrainTopBorder + this.cacheGroundPhysicsRadius))
 			{
 				currentRadian = 0f;
-				this.transform.SetLocalYPos(42f + this.cacheGroundPhysicsRadius);
+				this.transform.SetLocalYPos(MySetting.TerrainTopBorder + this.cacheGroundPhysicsRadius);
 			}
 		}
 
@@ -393,7 +393,7 @@ public class Actor : ManagedUpdateMonobitBehaviour
 		// Pressing down on the ground, or falling past the line, drops the racer beneath it and
 		// makes the ground collider a trigger so it can pass through.
 		if ((this.isOnGorund && this.currentMovingMotion == MovingMotion.Downward)
-			|| this.groundEventPhysics.transform.position.y <= 42f - this.cacheGroundPhysicsRadius)
+			|| this.groundEventPhysics.transform.position.y <= MySetting.TerrainTopBorder - this.cacheGroundPhysicsRadius)
 		{
 			this.rigidbody2d.gravityScale = 0;
 			this.groundEventPhysics.IsTrigger = true;
@@ -410,7 +410,7 @@ public class Actor : ManagedUpdateMonobitBehaviour
 		}
 		else if (this.isMoreThanEqualGround && !this.isJumping && rigidbody2d.gravityScale == 0f)
 		{
-			if (this.groundEventPhysics.transform.position.y > 42f - this.cacheGroundPhysicsRadius)
+			if (this.groundEventPhysics.transform.position.y > MySetting.TerrainTopBorder - this.cacheGroundPhysicsRadius)
 			{
 				this.rigidbody2d.gravityScale = GravityScale;
 			}
@@ -459,9 +459,9 @@ public class Actor : ManagedUpdateMonobitBehaviour
 
 		if (GlobalData.Instance.bNoJump)
 		{
-			if (this.transform.position.y > 42f)
+			if (this.transform.position.y > MySetting.TerrainTopBorder)
 			{
-				this.transform.SetYPos(42f);
+				this.transform.SetYPos(MySetting.TerrainTopBorder);
 			}
 		}
 		else

@@ -232,7 +232,7 @@ public class PCharacter : EntityCharacter
         if (isStayProperty.Value || isLock || capturedDuration > 0f) { return; }
 
         // Backing up is refused when the hole marker is at y ≥ 42 or above.
-        if (holeDrawPointTransform.position.y >= 42f) { return; }
+        if (holeDrawPointTransform.position.y >= MySetting.TerrainTopBorder) { return; }
 
         actor.GoBack(2f, () => { onGoBackChain.Call(0); },
                          () => { onGoBackChain.Call(1); },
