@@ -199,7 +199,7 @@ public class Actor : ManagedUpdateMonobitBehaviour
 		// Sequence: 1 s to z = 20 at 2/3 speed, full speed while waiting `duration`, then 1 s back
 		// to z = 0 at 2/3 speed, taking duration + 2 s in all. The transform id lets DOKill in
 		// OnDestroy stop it.
-		DOTween.Sequence().Append(this.transform.DOLocalMoveZ(20, 1, false))
+		DOTween.Sequence().Append(this.transform.DOLocalMoveZ(MySetting.GoBackDistance, 1, false))
 		.Join(this.transform.DOLocalRotate(Vector3.zero, 1, RotateMode.Fast))
 		.AppendCallback(()=>
 		{
@@ -263,7 +263,7 @@ public class Actor : ManagedUpdateMonobitBehaviour
 		// Knock-back speed scales with forward speed up to the 35 cap: at 17.5 it is Lerp(3, 5,
 		// 0.5) = 4, so speed becomes -4. Negative speed makes the fixed update skip turning and
 		// the update skip tilting.
-		var nowSpeed = Mathf.Lerp(3f, 5f, Mathf.Min(lastPureMeterPerSecondXchisouMultiplier, MaxSpeedWhenClashed) / MaxSpeedWhenClashed);
+		var nowSpeed = Mathf.Lerp(3f, MaxClashSpeed, Mathf.Min(lastPureMeterPerSecondXchisouMultiplier, MaxSpeedWhenClashed) / MaxSpeedWhenClashed);
 		lastPureMeterPerSecondXchisouMultiplier = -nowSpeed;
 
 		// This tweener exists only after SetRootBoneTransform was given a non-null bone.
@@ -296,7 +296,7 @@ public class Actor : ManagedUpdateMonobitBehaviour
 		rigidbody2d = GetComponent<Rigidbody2D>();
 
 
-		this.modelEventPhysics.gameObject.layer = 0;
+		this.modelEventPhysics.gameObject.layer = UnityConstants.Layers.Default;
 	}
 
 	protected void Start()
