@@ -191,7 +191,7 @@ public abstract class EntityCharacter : ManagedUpdateMonobitBehaviour
         DOTween
             .Sequence()
             .Append(transform.DOScale(3f, 1f))
-            .AppendInterval(5f)
+            .AppendInterval(MySetting.BigTime)
             .Append(transform.DOScale(1f, 1f))
             .OnKill(() => { isBig = false; })
             .OnComplete(() => { isBig = false; })
@@ -576,7 +576,7 @@ public abstract class EntityCharacter : ManagedUpdateMonobitBehaviour
 
     private float FuncDashSpeed()
     {
-        return this.kirakiraFxSpeed * 3.5f;
+        return this.kirakiraFxSpeed * MySetting.DashSpeedMultiplier;
     }
 
     /// <summary>
@@ -724,7 +724,7 @@ public abstract class EntityCharacter : ManagedUpdateMonobitBehaviour
         this.actor.SetModel(characterModel.actorModel);
 
         this.actor.SetRootBoneTransform(this.transform.Find("root"));
-        this.actor.modelEventPhysics.gameObject.layer = 16;
+        this.actor.modelEventPhysics.gameObject.layer = UnityConstants.Layers.Character;
         this.actor.enabled = true;
         onAdded.Call(this);
         
