@@ -128,18 +128,18 @@ public class PCharacter : EntityCharacter
         {
             soundManager.PlaySEIfNotPlaying(eSoundEffect.ID020_EnergyDrain, false);
             FxHandler.CreateIfNotCreated(eFx.fx_slip_2, modelCenterTransform, 1f);
-            currentHp -= 1.3f;
+            currentHp -= MySetting.GroundDamage;
         }
 
         if (terrainEnum == eTerrain.magma)
         {
             FxHandler.CreateIfNotCreated(eFx.fx_slip_1, modelCenterTransform, 1f);
-            currentHp -= 1.2f;
+            currentHp -= MySetting.MagmaDamage;
         }
 
         if (staminaDistance - prevStaminaDistance > stamina)
         {
-            currentHp -= 1.0f;
+            currentHp -= MySetting.StaminaHpDescrease;
             // The stamina mark moves forward only when it charges, so each extra stamina-length of
             // travel costs 1 HP.
             prevStaminaDistance = staminaDistance;
