@@ -157,7 +157,7 @@ public class PCharacter : EntityCharacter
         var random = UnityEngine.Random.value;
         // The item list gets only 80% of the probability, shared equally. For example, with 4
         // items each covers 0.2 of the roll. Rolls of 0.8 or higher drop nothing.
-        var one = Mathf.Clamp01(0.8f) / itemList.Count();
+        var one = Mathf.Clamp01(MySetting.ItemDropRatio) / itemList.Count();
         for (var i = 0; i < itemList.Count(); i++)
         {
             if (one * (i + 1) > random)
@@ -208,7 +208,7 @@ public class PCharacter : EntityCharacter
         FxHandler.Create(eFx.fx_brake_2, modelCenterTransform, 1f);
 
         // Gear type 0 has a single speed table at index 0. Other types index by gear minus one.
-        var gearIndex = (gearTypeProperty.Value == 0) ? 0 : nowGearProperty.Value - 1;
+        var gearIndex = (gearTypeProperty.Value == eGearType.auto) ? 0 : nowGearProperty.Value - 1;
         var immediateClampMaxSpeed = 0f;
         if (nowTerrainProperty.Value == eTerrain.nendo) { immediateClampMaxSpeed = gearMaxSpeedModels[gearIndex].nendo; }
         else if (nowTerrainProperty.Value == eTerrain.tsuchi) { immediateClampMaxSpeed = gearMaxSpeedModels[gearIndex].tsuchi; }
@@ -234,7 +234,7 @@ public class PCharacter : EntityCharacter
         // Backing up is refused when the hole marker is at y ≥ 42 or above.
         if (holeDrawPointTransform.position.y >= MySetting.TerrainTopBorder) { return; }
 
-        actor.GoBack(2f, () => { onGoBackChain.Call(0); },
+        actor.GoBack(MySetting.GoBackDuration, () => { onGoBackChain.Call(0); },
                          () => { onGoBackChain.Call(1); },
                          () => { onGoBackChain.Call(2); },
                          () => { onGoBackChain.Call(3); });
@@ -264,7 +264,7 @@ public class PCharacter : EntityCharacter
 
         if (tag == "Player")
         {
-            Observable.Interval(TimeSpan.FromSeconds(0.10f)).Subscribe(_ =>
+            Observable.Interval(TimeSpan.FromSeconds(MySetting.CharacterSmokeInterval)).Subscribe(_ =>
             {
                 if ((!isStayProperty.Value) && (!isDash) && (gameObject.activeSelf) && (!isBrakeProperty.Value) && (!actor.isBack))
                 {
@@ -390,7 +390,7 @@ public class PCharacter : EntityCharacter
             }
             var soundAudioSrc = soundManager.PlaySEIfNotPlaying(engineSE, true);
             // Pitch rises linearly from 1.0 at rest to 2.0 at full tachometer.
-            if (null != soundAudioSrc) { soundAudioSrc.pitch = (1.0f + tacoMeterNormalizedProperty.Value * 1f); }
+            if (null != soundAudioSrc) { soundAudioSrc.pitch = (1.0f + tacoMeterNormalizedProperty.Value * MySetting.EngineSEPitchMax); }
         }
 
         return true;
