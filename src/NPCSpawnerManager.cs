@@ -110,12 +110,12 @@ public class NPCSpawnerManager : MonoBehaviour
         Vector3 pos = startPositionTransform.position;
 
         //ゴールに近い方から敷き詰める
-        pos.y -= 3.5f;
+        pos.y -= MySetting.CharacterYIntervalOnStart;
         Vector3 newPos = pos;
         for (int i = 0; i < onPlayerPositionUnitSpawnCount; i++)
         {
             newPos = pos;
-            newPos.y -= i * 3.5f;
+            newPos.y -= i * MySetting.CharacterYIntervalOnStart;
             func(newPos, i);
         }
 
@@ -124,15 +124,15 @@ public class NPCSpawnerManager : MonoBehaviour
         // The remaining NPCs go behind the players, one 3.5 row per player in the room, or one row
         // in offline single play.
         pos.y -= GameSceneData.Instance.isOfflineSinglePlayMode
-            ? 3.5f
-            : MonobitEngineBase.MonobitNetwork.room.playerCount * 3.5f;
+            ? MySetting.CharacterYIntervalOnStart
+            : MonobitEngineBase.MonobitNetwork.room.playerCount * MySetting.CharacterYIntervalOnStart;
         // This skips the front NPC rows plus one. Example: 3 players and 2 front NPCs put NPC2 at
         // 21 and NPC3 at 24.5 below start.
-        pos.y -= (onPlayerPositionUnitSpawnCount + 1) * 3.5f;
+        pos.y -= (onPlayerPositionUnitSpawnCount + 1) * MySetting.CharacterYIntervalOnStart;
         for (int i = onPlayerPositionUnitSpawnCount; i < this.npcNos.Count(); i++)
         {
             newPos = pos;
-            newPos.y -= (i - onPlayerPositionUnitSpawnCount) * 3.5f;
+            newPos.y -= (i - onPlayerPositionUnitSpawnCount) * MySetting.CharacterYIntervalOnStart;
             func(newPos, i);
         }
     }
