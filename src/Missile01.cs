@@ -179,7 +179,7 @@ public class Missile01 : EntityMissile
         };
 
         // 煙
-        Observable.Interval(TimeSpan.FromSeconds(0.1f))
+        Observable.Interval(TimeSpan.FromSeconds(MySetting.MissileSmokeInterval))
             .Subscribe(_ => FxHandler.Create(eFx.fx_missile_2, transform, 1))
             .AddTo(disposables);
         FxHandler.Create(eFx.fx_missile_1, transform, 1);
