@@ -89,7 +89,7 @@ private void OnUpdate()
 	while (--i >= 0) {
 		cacheCharacter = gameData.allCharacters[i];
 		if (cacheCharacter.isGoal) {
-			cacheCharacter.isLock = cacheCharacter.mgmProperty.Value > goalPositionX + 50;
+			cacheCharacter.isLock = cacheCharacter.mgmProperty.Value > goalPositionX + MySetting.CharacterLockDistanceAfterGoal;
 		}
 		// 自動ロック処理
 	}
@@ -161,9 +161,9 @@ private void OnLateUpdate()
 				// course gets 2500, replacing the goalPositionX argument.
 				mapModelsIndex = (int) MonobitNetwork.room.customParameters["rc"];
 				if (mapModelsIndex == 2) {
-					goalPositionX = 6800;
+					goalPositionX = MySetting.LongCourseDistance;
 				}else{
-					goalPositionX = 2500;
+					goalPositionX = MySetting.ShortCourseDistance;
 				}
 			}
 		}else{
@@ -443,7 +443,7 @@ private void OnLateUpdate()
 		var pCharacterRootTransform = GameObject.FindWithTag("PCharactersRoot").transform;
 
 		// Leaves room below the start point for up to two NPC lanes.
-		var SeparateIndex = Mathf.Min(2, npcSpawnerManager.npcCount);
+		var SeparateIndex = Mathf.Min(MySetting.PlayerIndexOnStartChecker, npcSpawnerManager.npcCount);
 		// 開始位置から分かれるための余白分;
 		if (NetworkService.isConnect && NetworkService.isInRoom) {
 			MonobitNetwork.SetPlayerCustomParameters(new Hashtable(){
@@ -454,7 +454,7 @@ private void OnLateUpdate()
 			// player spawns 10.5 below the start.
 			var sortedList = MonobitNetwork.playerList.OrderBy(p => p.ID).ToList();
 			var position = startPositionTransform.position;
-			position.y -= (sortedList.FindIndex(p => p.ID == MonobitNetwork.player.ID)+1 + SeparateIndex) * 3.5f;
+			position.y -= (sortedList.FindIndex(p => p.ID == MonobitNetwork.player.ID)+1 + SeparateIndex) * MySetting.CharacterYIntervalOnStart;
 			position.z = pCharacterRootTransform.position.z;
 			object[] _userData ={
 				gameData.selectedMachineId,
@@ -464,7 +464,7 @@ private void OnLateUpdate()
 		}else{
 
 			var position = startPositionTransform.position;
-			position.y -= (SeparateIndex + 1) * 3.5f;
+			position.y -= (SeparateIndex + 1) * MySetting.CharacterYIntervalOnStart;
 			position.z = pCharacterRootTransform.position.z;
 
 			var gameObj = ResourcesWrapper.Load<GameObject>("Prefabs/Machines/PCharacter");
@@ -614,7 +614,7 @@ private void OnLateUpdate()
 				soundManager.PlaySEIfNotPlaying(eSoundEffect.ID015_NetCaptured);
 			}
 			character.DropItem(net.srcEntityCharacter);
-			character.CapturedByNet(0.3f, 3);
+			character.CapturedByNet(MySetting.NetSpeedDecreaseMultiplier, MySetting.NetSpeedDecreaseTime);
 		};
 
 		// マップオブジェクト
@@ -869,7 +869,7 @@ private void OnLateUpdate()
 		// In online mode, losing the connection or the room sends the game back to scene 1.
 		if (!gameData.isOfflineSinglePlayMode) {
 			if (!NetworkService.isConnect || !NetworkService.isInRoom) {
-				SceneManagerWrapper.LoadScene(1);
+				SceneManagerWrapper.LoadScene((int)eSceneID.Player);
 				return;
 			}
 		}
@@ -932,7 +932,7 @@ private void OnLateUpdate()
 					if (!globalData.bMuteDiggingSE && !playerHitDrawnHole) {
 						// A dig sound plays only after the player has moved more than √6 ≈ 2.45
 						// units since the last one.
-						if ((cachePosition - prevDigSoundPlayedPos).sqrMagnitude > 6) {
+						if ((cachePosition - prevDigSoundPlayedPos).sqrMagnitude > MySetting.DigSoundPlaySqrDistance) {
 							switch (cacheTerrain)
 							{
 								case eTerrain.suna:
