@@ -32,7 +32,7 @@ public class PhysicsHoleManager : MonoBehaviour
         {
             return;
         }
-        if (position.y > 42f)
+        if (position.y > MySetting.TerrainTopBorder)
         {
             return;
         }
@@ -89,7 +89,7 @@ public class PhysicsHoleManager : MonoBehaviour
         {
             yield break;
         }
-        if (worldPosition.y > 42f)
+        if (worldPosition.y > MySetting.TerrainTopBorder)
         {
             yield break;
         }
