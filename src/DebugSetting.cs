@@ -39,13 +39,13 @@ public class DebugSetting : MonoBehaviour
     {
         // Only sets anything up when a GameSceneMain is in the scene; otherwise Awake does
         // nothing.
-        GameObject gameObject = GameObject.Find("GameSceneMain");
-        if (gameObject == null)
+        GameObject gameSceneMainObject = GameObject.Find("GameSceneMain");
+        if (gameSceneMainObject == null)
         {
             return;
         }
-        GameSceneMain component = gameObject.GetComponent<GameSceneMain>();
-        if (component == null)
+        GameSceneMain gameSceneMain = gameSceneMainObject.GetComponent<GameSceneMain>();
+        if (gameSceneMain == null)
         {
             return;
         }
@@ -53,18 +53,18 @@ public class DebugSetting : MonoBehaviour
 		this.goalPositionX = (float)GlobalData.Instance.GoalDistance;
 		// NPCs fill up to 8 slots left after the players, e.g. 3 players leave 5; 8 or more
 		// players leave 0.
-		int num = Mathf.Max(8 - NetworkService.playerCount, 0);
-		// Random order from fresh Guids, then the first num entries; if npcNos is shorter than
-		// num, all of them are used.
-		int[] array = (from _ in this.npcNos.OrderBy(delegate (int i)
+		int npcCount = Mathf.Max(8 - NetworkService.playerCount, 0);
+		// Random order from fresh Guids, then the first npcCount entries; if npcNos is shorter than
+		// npcCount, all of them are used.
+		int[] selectedNpcNos = (from _ in this.npcNos.OrderBy(delegate (int i)
 			{
 				return Guid.NewGuid();
 			})
-			.Take(num)
+			.Take(npcCount)
             select _).ToArray<int>();
-		component.DebugSetUpField(array, this.isDisableNPCSpawn, mapModels, this.goalPositionX, this.goalPrizeCoin);
-		DrawHoleManager component2 = component.transform.Find("Hole/DrawHoles").GetComponent<DrawHoleManager>();
-		component2.DebugSetUpFields(this.holeDurationModels);
+		gameSceneMain.DebugSetUpField(selectedNpcNos, this.isDisableNPCSpawn, mapModels, this.goalPositionX, this.goalPrizeCoin);
+		DrawHoleManager drawHoleManager = gameSceneMain.transform.Find("Hole/DrawHoles").GetComponent<DrawHoleManager>();
+		drawHoleManager.DebugSetUpFields(this.holeDurationModels);
 		// A machineId of 0 means no machine was chosen, so the inspector playerId is used.
 		if (GlobalData.Instance.machineId == 0)
 		{
