@@ -50,7 +50,7 @@ public class DebugSetting : MonoBehaviour
             return;
         }
 		// The inspector value is always replaced by the distance in GlobalData.
-		this.goalPositionX = (float)GlobalData.Instance.GoalDistance;
+		this.goalPositionX = GlobalData.Instance.GoalDistance;
 		// NPCs fill up to 8 slots left after the players, e.g. 3 players leave 5; 8 or more
 		// players leave 0.
 		int npcCount = Mathf.Max(8 - NetworkService.playerCount, 0);

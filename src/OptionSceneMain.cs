@@ -172,8 +172,7 @@ public class OptionSceneMain : MonobitEngine.MonoBehaviour
 
 	void SetBGAlpha(Image inImage, float inAlpha)
 	{
-		Color tmpColor = new Color(inImage.color.r, inImage.color.g, inImage.color.b, inAlpha);
-		inImage.color = tmpColor;
+		inImage.color = new Color(inImage.color.r, inImage.color.g, inImage.color.b, inAlpha);
 	}
 
 	IEnumerator FadeIn(Image inImage)
