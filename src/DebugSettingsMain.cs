@@ -122,7 +122,7 @@ public class DebugSettingsMain : MonoBehaviour
         SetControlValues();
 
 		// Loads the scene at build index 0.
-		SceneManagerWrapper.LoadScene(0);
+		SceneManagerWrapper.LoadScene((int)eSceneID.Title);
 	}
 
     public void OnGUI ()

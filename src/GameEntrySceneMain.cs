@@ -75,7 +75,7 @@ public class GameEntrySceneMain : UnityEngine.MonoBehaviour
         if (NetworkService.isConnect == false || NetworkService.isInRoom == false)
         {
             MonobitNetwork.Destroy(selfEntryCharacterObject);
-            SceneManagerWrapper.LoadScene(2);
+            SceneManagerWrapper.LoadScene((int)eSceneID.Select);
             return;
         }
 
@@ -83,7 +83,7 @@ public class GameEntrySceneMain : UnityEngine.MonoBehaviour
         if (MonobitNetwork.room.open == false)
         {
             MonobitNetwork.Destroy(selfEntryCharacterObject);
-            SceneManagerWrapper.LoadScene(3);
+            SceneManagerWrapper.LoadScene((int)eSceneID.Game);
             return;
         }
 

@@ -77,7 +77,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
 
     private float currentAlpha = 1.0f;
     private float fadeSpeed = 1.0f;
-    private int nextScene = 2;
+    private int nextScene = (int)eSceneID.Select;
 
     private List<GameEntryCharacter> addedCharacters = new List<GameEntryCharacter>();
     private GameEntryCharacter entryCharaPrefab;
@@ -306,7 +306,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
 
         // Leaving the Wait state lets TitleSequene fade out and load scene 3.
         this.currentState = State.FadeOut;
-        this.nextScene = 3;
+        this.nextScene = (int)eSceneID.Game;
         this.countdownCoroutine = null;
 
         yield break;
@@ -549,7 +549,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
     public void OnTouch_BackToMyRoom()
     {
         SceneSingletonMonobitBehaviour<NetworkService>.Instance.LeaveRoom(null);
-        SceneManagerWrapper.LoadScene(1);
+        SceneManagerWrapper.LoadScene((int)eSceneID.Player);
     }
 
     public void OnTouch_OnlineRoomBack()

@@ -43,7 +43,7 @@ public class OptionSceneMain : MonobitEngine.MonoBehaviour
 	/// <summary>
 	/// Scene index loaded once the closing fade finishes.
 	/// </summary>
-	private int nextScene = 1;
+	private int nextScene = (int)eSceneID.Player;
 
 	public UIScrollBar	m_sliderMusicVolume;
 	public UIScrollBar	m_sliderSEVolume;
@@ -250,7 +250,7 @@ public class OptionSceneMain : MonobitEngine.MonoBehaviour
 			SetValues();
 			SaveValues();
 			currentState = State.FadeOut;
-			nextScene = 1;
+			nextScene = (int)eSceneID.Player;
 		}
 	}
 }

@@ -49,7 +49,7 @@ public class PlayerSceneMain : MonobitEngine.MonoBehaviour
             if (isjoin)
             {
                 // Joined: go to scene 4; a failed join only shows debug window 2.
-                SceneManagerWrapper.LoadScene(4);
+                SceneManagerWrapper.LoadScene(UnityConstants.Scenes.GameEntryScene);
             }
             else
             {
@@ -58,7 +58,7 @@ public class PlayerSceneMain : MonobitEngine.MonoBehaviour
         };
         userDataManager.onForceDisconnected4OfflineMode = () =>
         {
-            SceneManagerWrapper.LoadScene(3);
+            SceneManagerWrapper.LoadScene((int)eSceneID.Game);
         };
     }
 
