@@ -35,12 +35,12 @@ public class PlayerSceneMain : MonobitEngine.MonoBehaviour
         {
             if (!isconnected)
             {
-                NetworkService.ShowDebugWindow(1);
+                NetworkService.ShowDebugWindow(eDebugWindow.ConnectionFailed);
             }
         });
         cacheNetworkService.onAccidentallyDisconnected = () =>
         {
-            NetworkService.ShowDebugWindow(1);
+            NetworkService.ShowDebugWindow(eDebugWindow.ConnectionFailed);
         };
 
         userDataManager = UIHandler.Push<UISingleUserDataController>(eUI.menu_userdata);
@@ -53,7 +53,7 @@ public class PlayerSceneMain : MonobitEngine.MonoBehaviour
             }
             else
             {
-                NetworkService.ShowDebugWindow(2);
+                NetworkService.ShowDebugWindow(eDebugWindow.CreateRoomFailed);
             }
         };
         userDataManager.onForceDisconnected4OfflineMode = () =>
