@@ -482,11 +482,11 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
 
         if (GlobalData.Instance.CurrentSelectCourse == 2)
         {
-            GlobalData.Instance.GoalDistance = 6800;
+            GlobalData.Instance.GoalDistance = MySetting.LongCourseDistance;
         }
         else
         {
-            GlobalData.Instance.GoalDistance = 2500;
+            GlobalData.Instance.GoalDistance = MySetting.ShortCourseDistance;
         }
                       
 

@@ -599,7 +599,7 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
 
         // The course id is twice the dropdown index, e.g. index 1 gives course 2.
         GlobalData.Instance.CurrentSelectCourse = DD_CouseSelect.value * 2;
-        GlobalData.Instance.GoalDistance = GlobalData.Instance.CurrentSelectCourse == 2 ? 6800 : 2500;
+        GlobalData.Instance.GoalDistance = GlobalData.Instance.CurrentSelectCourse == 2 ? MySetting.LongCourseDistance : MySetting.ShortCourseDistance;
 
         // Spawns the preview before the machine stats are refreshed, then shows the machine menu.
         CreateMachineSelectModel();
@@ -695,10 +695,10 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
         // Course 2 (dropdown index 1) uses the 6800 goal distance; every other course uses 2500.
         if (GlobalData.Instance.CurrentSelectCourse == 2) {
             // 距離が長い方
-            GlobalData.Instance.GoalDistance = 6800;
+            GlobalData.Instance.GoalDistance = MySetting.LongCourseDistance;
         } else {
             // 距離が短い方
-            GlobalData.Instance.GoalDistance = 2500;
+            GlobalData.Instance.GoalDistance = MySetting.ShortCourseDistance;
         }
     }
 
