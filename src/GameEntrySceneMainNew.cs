@@ -511,7 +511,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
         }
 
         // Machine 2 is the default preview; OnTouch_MachineButton turns it into dropdown index 1.
-        GlobalData.Instance.machineId = 2;
+        GlobalData.Instance.machineId = MySetting.DefaultMachineID;
 
         GameEntryCharacter.onAdded = (chara) =>
         {

@@ -623,7 +623,7 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
     /// </summary>
     void CreateMachineSelectModel()
     {
-        GlobalData.Instance.machineId = 2;
+        GlobalData.Instance.machineId = MySetting.DefaultMachineID;
 
         GameEntryCharacter.onAdded = (chara) => {
             if (null != lastGameEntryCharacter) {
