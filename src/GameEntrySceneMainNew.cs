@@ -245,12 +245,12 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
     private IEnumerator StartCountdown()
     {
         countdownTimer.SetActive(true);
-        float countdown_time = 3;
+        float countdown_time = MySetting.CountDownTime;
 
         // フリーバトル時は部屋入室から30秒でゲーム開始
         if (GlobalData.Instance.isFreeBattle == true && this.isGameStarting == false)
         {
-            countdown_time = 30;
+            countdown_time = MySetting.CountDownTime_FreeBattle;
 
             // カスタムパラメータにタイムが設定されていたらその時間まではタイマーを切り上げ
             if (NetworkService.isConnect && MonobitNetwork.inRoom && !MonobitNetwork.isHost)
@@ -261,7 +261,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
                     // late joiner sees the same countdown; an unparsable value falls back to 30.
                     if (float.TryParse(MonobitNetwork.room.customParameters["t"].ToString(), out countdown_time) == false)
                     {
-                        countdown_time = 30;
+                        countdown_time = MySetting.CountDownTime_FreeBattle;
                     }
                 }
             }
