@@ -53,7 +53,7 @@ public class DebugSetting : MonoBehaviour
 		this.goalPositionX = GlobalData.Instance.GoalDistance;
 		// NPCs fill up to 8 slots left after the players, e.g. 3 players leave 5; 8 or more
 		// players leave 0.
-		int npcCount = Mathf.Max(8 - NetworkService.playerCount, 0);
+		int npcCount = Mathf.Max(MySetting.MaxPlayerCount - NetworkService.playerCount, 0);
 		// Random order from fresh Guids, then the first npcCount entries; if npcNos is shorter than
 		// npcCount, all of them are used.
 		int[] selectedNpcNos = (from _ in this.npcNos.OrderBy(delegate (int i)

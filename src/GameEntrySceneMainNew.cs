@@ -675,7 +675,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
             this.uiWaitingRoomController.SetPlayerName(i, character.name);
         }
 
-        for (int i = this.addedCharacters.Count; i < 8; i++)
+        for (int i = this.addedCharacters.Count; i < MySetting.MaxPlayerCount; i++)
         {
             this.uiWaitingRoomController.RemovePlayerName(i);
         }
