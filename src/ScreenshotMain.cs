@@ -35,7 +35,7 @@ public class ScreenshotMain : MonoBehaviour
     {
         GUIStyle style = GUI.skin.box;
 
-        var fontSize = 42;
+        var fontSize = MySetting.OnGUIFontSize;
 
         GUI.skin.label.fontSize = fontSize;
         GUI.skin.button.fontSize = fontSize;
