@@ -146,14 +146,14 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
     /// </summary>
     private void SetupMachineSelectDropdown() {
         DD_MachineSelect.ClearOptions();
-        var Instance = GlobalData.Instance;
+        var globalData = GlobalData.Instance;
         List<string> list = new List<string>();
         for (int i = 1; i <= 8; i++) {
             CharacterModel model;
             // A non-empty JSON string fetched by the title scene takes precedence over the bundled
             // Json/CharacterDataNNNN.json file.
-            if (Instance.DebugJsonURLMachineParams.ContainsKey(i) && !string.IsNullOrEmpty(Instance.DebugJsonURLMachineParams[i])) {
-                model = JsonUtility.FromJson<CharacterModel>(Instance.DebugJsonURLMachineParams[i]);
+            if (globalData.DebugJsonURLMachineParams.ContainsKey(i) && !string.IsNullOrEmpty(globalData.DebugJsonURLMachineParams[i])) {
+                model = JsonUtility.FromJson<CharacterModel>(globalData.DebugJsonURLMachineParams[i]);
             } else {
                 // The {0:0000} format pads the id, e.g. machine 3 loads
                 // Json/CharacterData0003.json.
@@ -726,14 +726,14 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
         chara.gameObject.SetActive(true);
 
         CharacterModel model;
-        var Instance = GlobalData.Instance;
-        if (Instance.DebugJsonURLMachineParams.ContainsKey(value) && !string.IsNullOrEmpty(Instance.DebugJsonURLMachineParams[value])) {
-            model = JsonUtility.FromJson<CharacterModel>(Instance.DebugJsonURLMachineParams[value]);
+        var globalData = GlobalData.Instance;
+        if (globalData.DebugJsonURLMachineParams.ContainsKey(value) && !string.IsNullOrEmpty(globalData.DebugJsonURLMachineParams[value])) {
+            model = JsonUtility.FromJson<CharacterModel>(globalData.DebugJsonURLMachineParams[value]);
         } else {
             model = JsonUtilityWrapper.LoadFromJson<CharacterModel>(string.Format("Json/CharacterData{0:0000}.json", value));
         }
 
-        string string1 = string.Format("ギア:{0}\n防御力:{1}\nスタミナ:{2}\n攻撃力:{3}\nHP:{4}\nエンジン:{5}\n",
+        string machineParams1 = string.Format("ギア:{0}\n防御力:{1}\nスタミナ:{2}\n攻撃力:{3}\nHP:{4}\nエンジン:{5}\n",
                                         model.gearTypeEnum,
                                         model.defence,
                                         model.stamina,
@@ -741,17 +741,17 @@ public class PlayerSceneMainNew : PlayerAndGameEntrySceneBase {
                                         model.maxHP,
                                         model.engineTypeEnum
                                         );
-        TXT_MachineParams1.text = string1;
+        TXT_MachineParams1.text = machineParams1;
 
         CharacterModel.ActorModel am = model.actorModel;
-        string string2 = string.Format("最大速度:{0}\n加速度:{1}\n旋回速度:{2}\n最大角度:{3}\nスライド最大補正値:{4}\n",
+        string machineParams2 = string.Format("最大速度:{0}\n加速度:{1}\n旋回速度:{2}\n最大角度:{3}\nスライド最大補正値:{4}\n",
                                         am.pureMeterPerSecond * 10,
                                         am.acceleration,
                                         am.turningDegreePerSecond,
                                         am.gripMaxDegree,
                                         am.driveYMax
                                         );
-        TXT_MachineParams2.text = string2;
+        TXT_MachineParams2.text = machineParams2;
     }
 
     public void OnSkipOrEndTutorial() {
