@@ -113,7 +113,7 @@ public class GameEntrySceneMain : UnityEngine.MonoBehaviour
 
     private void OnGUI()
     {
-        GUIStyle buttonStyle = GUI.skin.label;
+        GUIStyle labelStyle = GUI.skin.label;
         const int SCALE = 50;
         GUI.skin.button.fontSize = SCALE;
         GUI.skin.box.fontSize = SCALE;
