@@ -75,7 +75,7 @@ public class GameEntrySceneMain : UnityEngine.MonoBehaviour
         if (NetworkService.isConnect == false || NetworkService.isInRoom == false)
         {
             MonobitNetwork.Destroy(selfEntryCharacterObject);
-            SceneManagerWrapper.LoadScene(2);
+            SceneManagerWrapper.LoadScene((int)eSceneID.Select);
             return;
         }
 
@@ -83,7 +83,7 @@ public class GameEntrySceneMain : UnityEngine.MonoBehaviour
         if (MonobitNetwork.room.open == false)
         {
             MonobitNetwork.Destroy(selfEntryCharacterObject);
-            SceneManagerWrapper.LoadScene(3);
+            SceneManagerWrapper.LoadScene((int)eSceneID.Game);
             return;
         }
 
@@ -113,7 +113,7 @@ public class GameEntrySceneMain : UnityEngine.MonoBehaviour
 
     private void OnGUI()
     {
-        GUIStyle buttonStyle = GUI.skin.label;
+        GUIStyle labelStyle = GUI.skin.label;
         const int SCALE = 50;
         GUI.skin.button.fontSize = SCALE;
         GUI.skin.box.fontSize = SCALE;

@@ -77,7 +77,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
 
     private float currentAlpha = 1.0f;
     private float fadeSpeed = 1.0f;
-    private int nextScene = 2;
+    private int nextScene = (int)eSceneID.Select;
 
     private List<GameEntryCharacter> addedCharacters = new List<GameEntryCharacter>();
     private GameEntryCharacter entryCharaPrefab;
@@ -245,12 +245,12 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
     private IEnumerator StartCountdown()
     {
         countdownTimer.SetActive(true);
-        float countdown_time = 3;
+        float countdown_time = MySetting.CountDownTime;
 
         // フリーバトル時は部屋入室から30秒でゲーム開始
         if (GlobalData.Instance.isFreeBattle == true && this.isGameStarting == false)
         {
-            countdown_time = 30;
+            countdown_time = MySetting.CountDownTime_FreeBattle;
 
             // カスタムパラメータにタイムが設定されていたらその時間まではタイマーを切り上げ
             if (NetworkService.isConnect && MonobitNetwork.inRoom && !MonobitNetwork.isHost)
@@ -261,7 +261,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
                     // late joiner sees the same countdown; an unparsable value falls back to 30.
                     if (float.TryParse(MonobitNetwork.room.customParameters["t"].ToString(), out countdown_time) == false)
                     {
-                        countdown_time = 30;
+                        countdown_time = MySetting.CountDownTime_FreeBattle;
                     }
                 }
             }
@@ -306,7 +306,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
 
         // Leaving the Wait state lets TitleSequene fade out and load scene 3.
         this.currentState = State.FadeOut;
-        this.nextScene = 3;
+        this.nextScene = (int)eSceneID.Game;
         this.countdownCoroutine = null;
 
         yield break;
@@ -482,11 +482,11 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
 
         if (GlobalData.Instance.CurrentSelectCourse == 2)
         {
-            GlobalData.Instance.GoalDistance = 6800;
+            GlobalData.Instance.GoalDistance = MySetting.LongCourseDistance;
         }
         else
         {
-            GlobalData.Instance.GoalDistance = 2500;
+            GlobalData.Instance.GoalDistance = MySetting.ShortCourseDistance;
         }
                       
 
@@ -511,7 +511,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
         }
 
         // Machine 2 is the default preview; OnTouch_MachineButton turns it into dropdown index 1.
-        GlobalData.Instance.machineId = 2;
+        GlobalData.Instance.machineId = MySetting.DefaultMachineID;
 
         GameEntryCharacter.onAdded = (chara) =>
         {
@@ -549,7 +549,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
     public void OnTouch_BackToMyRoom()
     {
         SceneSingletonMonobitBehaviour<NetworkService>.Instance.LeaveRoom(null);
-        SceneManagerWrapper.LoadScene(1);
+        SceneManagerWrapper.LoadScene((int)eSceneID.Player);
     }
 
     public void OnTouch_OnlineRoomBack()
@@ -675,7 +675,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
             this.uiWaitingRoomController.SetPlayerName(i, character.name);
         }
 
-        for (int i = this.addedCharacters.Count; i < 8; i++)
+        for (int i = this.addedCharacters.Count; i < MySetting.MaxPlayerCount; i++)
         {
             this.uiWaitingRoomController.RemovePlayerName(i);
         }

@@ -43,7 +43,7 @@ public class OptionSceneMain : MonobitEngine.MonoBehaviour
 	/// <summary>
 	/// Scene index loaded once the closing fade finishes.
 	/// </summary>
-	private int nextScene = 1;
+	private int nextScene = (int)eSceneID.Player;
 
 	public UIScrollBar	m_sliderMusicVolume;
 	public UIScrollBar	m_sliderSEVolume;
@@ -172,8 +172,7 @@ public class OptionSceneMain : MonobitEngine.MonoBehaviour
 
 	void SetBGAlpha(Image inImage, float inAlpha)
 	{
-		Color tmpColor = new Color(inImage.color.r, inImage.color.g, inImage.color.b, inAlpha);
-		inImage.color = tmpColor;
+		inImage.color = new Color(inImage.color.r, inImage.color.g, inImage.color.b, inAlpha);
 	}
 
 	IEnumerator FadeIn(Image inImage)
@@ -251,7 +250,7 @@ public class OptionSceneMain : MonobitEngine.MonoBehaviour
 			SetValues();
 			SaveValues();
 			currentState = State.FadeOut;
-			nextScene = 1;
+			nextScene = (int)eSceneID.Player;
 		}
 	}
 }

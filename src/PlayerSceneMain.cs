@@ -35,12 +35,12 @@ public class PlayerSceneMain : MonobitEngine.MonoBehaviour
         {
             if (!isconnected)
             {
-                NetworkService.ShowDebugWindow(1);
+                NetworkService.ShowDebugWindow(eDebugWindow.ConnectionFailed);
             }
         });
         cacheNetworkService.onAccidentallyDisconnected = () =>
         {
-            NetworkService.ShowDebugWindow(1);
+            NetworkService.ShowDebugWindow(eDebugWindow.ConnectionFailed);
         };
 
         userDataManager = UIHandler.Push<UISingleUserDataController>(eUI.menu_userdata);
@@ -49,16 +49,16 @@ public class PlayerSceneMain : MonobitEngine.MonoBehaviour
             if (isjoin)
             {
                 // Joined: go to scene 4; a failed join only shows debug window 2.
-                SceneManagerWrapper.LoadScene(4);
+                SceneManagerWrapper.LoadScene(UnityConstants.Scenes.GameEntryScene);
             }
             else
             {
-                NetworkService.ShowDebugWindow(2);
+                NetworkService.ShowDebugWindow(eDebugWindow.CreateRoomFailed);
             }
         };
         userDataManager.onForceDisconnected4OfflineMode = () =>
         {
-            SceneManagerWrapper.LoadScene(3);
+            SceneManagerWrapper.LoadScene((int)eSceneID.Game);
         };
     }
 
