@@ -114,9 +114,9 @@ namespace UI
                     UIButton uib = base.transform.Find("TabMachineFrame/ScrollView/Grid/" + colorData[0] + "/Frame").GetComponent<UIButton>();
                     // NGUI calls OnTouch_MachineButton by name with the id as argument, so
                     // renaming that method breaks these buttons.
-                    EventDelegate sampleBingofinishbutoomform = new EventDelegate(this, "OnTouch_MachineButton");
-                    sampleBingofinishbutoomform.parameters[0].value = Convert.ToInt32(colorData[0]);
-                    uib.onClick.Add(sampleBingofinishbutoomform);
+                    EventDelegate onTouchButton = new EventDelegate(this, "OnTouch_MachineButton");
+                    onTouchButton.parameters[0].value = Convert.ToInt32(colorData[0]);
+                    uib.onClick.Add(onTouchButton);
 
                     // The id is used as the row index, so ids must lie in 0 to 10.
                     colorParaArray[Convert.ToInt32(colorData[0]), 0] = colorData[0];

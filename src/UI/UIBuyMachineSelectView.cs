@@ -122,9 +122,9 @@ namespace UI
 				UIButton tmp_Button_Machine = transform.Find("TabMachineFrame/ScrollView/Grid/" + mitem[0] + "/ButtonBg").GetComponent<UIButton>();
 				// NGUI calls the method by name, so renaming OnTouch_MachineButton breaks this
 				// binding silently; the id is bound as the single int parameter.
-				EventDelegate test2 = new EventDelegate(this, "OnTouch_MachineButton");
-				test2.parameters[0].value = Convert.ToInt32(mitem[0]);
-				tmp_Button_Machine.onClick.Add(test2);
+				EventDelegate onTouchButton = new EventDelegate(this, "OnTouch_MachineButton");
+				onTouchButton.parameters[0].value = Convert.ToInt32(mitem[0]);
+				tmp_Button_Machine.onClick.Add(onTouchButton);
 
 				//機種名を保持しておく
 				machineParaArray[Convert.ToInt32(mitem[0]), 7] = mitem[7];
