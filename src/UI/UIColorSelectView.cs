@@ -48,26 +48,26 @@ namespace UI
 			disposables = new CompositeDisposable();
 			foreach (List<int> item in model.colorListData)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(colorSelectObj);
-				gameObject.name = "ColorsButton";
+				GameObject colorButton = UnityEngine.Object.Instantiate(colorSelectObj);
+				colorButton.name = "ColorsButton";
 				// Setting parent directly keeps the world transform, so the prefab's local
 				// position and scale are copied back afterwards.
-				gameObject.transform.parent = transform.Find("Colors/ScrollView/Grid");
-				gameObject.transform.localPosition = colorSelectObj.transform.localPosition;
-				gameObject.transform.localScale = colorSelectObj.transform.localScale;
+				colorButton.transform.parent = transform.Find("Colors/ScrollView/Grid");
+				colorButton.transform.localPosition = colorSelectObj.transform.localPosition;
+				colorButton.transform.localScale = colorSelectObj.transform.localScale;
 				if (item[0] == 1)
 				{
-					gameObject.FindGameObject("Ban").SetActive(false);
+					colorButton.FindGameObject("Ban").SetActive(false);
 				}
 				else
 				{
-					gameObject.FindGameObject("Ban").SetActive(true);
+					colorButton.FindGameObject("Ban").SetActive(true);
 				}
-				colorImg = gameObject.transform.Find("Frame/Color").GetComponent<UI2DSprite>();
+				colorImg = colorButton.transform.Find("Frame/Color").GetComponent<UI2DSprite>();
 				// The (byte) cast wraps values outside 0..255, e.g. 256 becomes 0.
 				colorImg.color = new Color32((byte)item[1], (byte)item[2], (byte)item[3], (byte)item[4]);
 
-				gameObject.transform.Find("Label").GetComponent<UILabel>().text = item[5].ToString();
+				colorButton.transform.Find("Label").GetComponent<UILabel>().text = item[5].ToString();
 			}
 			onButtonDecision = model.onButtonDecisionClicked;
 			onButtonHome = model.onButtonHomeClicked;
