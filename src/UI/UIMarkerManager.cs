@@ -54,7 +54,7 @@ public class UIMarkerManager : MonoBehaviour
 
         int _machineId = machineId;
         // Ids above 1000 are reduced by 1000 so both id ranges use the same marker sprite name.
-        if (_machineId > 1000) _machineId -= 1000;
+        if (_machineId > GlobalData.NPCMachineIDOffset) _machineId -= GlobalData.NPCMachineIDOffset;
 
         string nameTemp = string.Format("marker_{0}_{1}", _machineId, (int)inColor);
         Sprite spr = spriteLoader.GetSprite(nameTemp);
