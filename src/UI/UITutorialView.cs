@@ -133,7 +133,7 @@ namespace UI
 
             // Page objects are found by zero-padded name, for example 7 becomes "007". Find only
             // sees active objects, and each one is turned off right after it is found.
-            for (int i = 1; i <= 13; i++)
+            for (int i = 1; i <= UITutorialController.MAX_TUTORIAL_PAGE; i++)
             {
 
                 TutorialGobjArray[i] = GameObject.Find(i.ToString().PadLeft(3, '0'));
