@@ -372,7 +372,7 @@ namespace UI
 
 
 
-            if(Physics.Raycast(cachePosition, Vector3.forward, out cacheHit, Mathf.Infinity, 32, QueryTriggerInteraction.Collide))
+            if(Physics.Raycast(cachePosition, Vector3.forward, out cacheHit, Mathf.Infinity, UnityConstants.Layers.UIMask, QueryTriggerInteraction.Collide))
             {
                 if (currentKey == Key.Up)
                 {
@@ -449,7 +449,7 @@ namespace UI
             selectedCrossPadTransform.gameObject.SetActive(true);
 
             // タッチ開始位置にUIがある場合は感度調整用CrossPadは表示しない
-            var isOverlapping = Physics2D.OverlapPoint(cachePosition, 32);
+            var isOverlapping = Physics2D.OverlapPoint(cachePosition, UnityConstants.Layers.UIMask);
             if (isOverlapping != null)
             {
                 return;
