@@ -55,7 +55,7 @@ namespace UI {
         private void OnButtonOkClicked() {
             if (GameSceneData.Instance.isOfflineSinglePlayMode) {
                 // Offline play returns to scene 1 and never calls into the network.
-                SceneManagerWrapper.LoadScene(1);
+                SceneManagerWrapper.LoadScene(UnityConstants.Scenes.PlayerSceneNew);
             }
             else
             {
@@ -66,7 +66,7 @@ namespace UI {
                     MonobitEngine.MonobitNetwork.room.open = true;
                 }
 
-                SceneManagerWrapper.LoadScene(5);
+                SceneManagerWrapper.LoadScene(UnityConstants.Scenes.GameEntrySceneNew);
             }
         }
     }
