@@ -36,7 +36,7 @@ namespace UI
                 ,nowCoinProperty        = gameData.coinProperty                 // コイン
                 ,nowTimeProperty        = gameData.gameTimeProperty             // ゲーム時間
                 ,nowMgmProperty         = player.mgmProperty
-                ,quickMax               = .625f                                 // ダッシュ最大
+                ,quickMax               = MySetting.MaxDashDuration             // ダッシュ最大
                 
                 // ボタンイベント
                 ,onButtonItemClicked    = OnButtonItemClicked
@@ -74,10 +74,10 @@ namespace UI
         {
             switch( id )
             {
-            case 1: cacheRtn = player.Shoot();       break;
-            case 2: cacheRtn = player.Dash( .625f );  break;
-            case 3: cacheRtn = player.UseNet();       break;
-            case 5: cacheRtn = player.Giant();       break;
+            case (int)eRaceItem.missile: cacheRtn = player.Shoot();       break;
+            case (int)eRaceItem.dash: cacheRtn = player.Dash( MySetting.MaxDashDuration );  break;
+            case (int)eRaceItem.net: cacheRtn = player.UseNet();       break;
+            case (int)eRaceItem.giant: cacheRtn = player.Giant();       break;
             default: return;
             }
 
