@@ -51,8 +51,8 @@ namespace UI
                 , nowCoinProperty   = gameData.coinProperty
                 , nowLimitTimeProperty = new ReactiveProperty<int>(5)
                 , enMaxProperty     = player.maxHPProperty
-                , quickMax          = .625f
-                , recoveryTime      = 5f
+                , quickMax          = MySetting.MaxDashDuration
+                , recoveryTime      = MySetting.PitInRecoveryTime
                 , mogMsgList        = mogMsgList
                 
                 // ボタンイベント
