@@ -57,7 +57,7 @@ namespace UI
             this.view.SetCameraPosition(net.transform.position);
             // The fallback clears onReset before hiding, so a late reset cannot schedule a second
             // hide.
-            this.timeoutDisposable = Observable.Timer(TimeSpan.FromSeconds(10.0D)).Subscribe(_ =>
+            this.timeoutDisposable = Observable.Timer(TimeSpan.FromSeconds(MySetting.WipeWindowTimeOut)).Subscribe(_ =>
             {
                 net.onReset = null;
                 this.OnHide(0.0f); // 消さずに残っていたら数忙しく消す
@@ -79,12 +79,12 @@ namespace UI
             }
             this.view.SetTarget(missile.GetComponent<Rigidbody2D>());
 
-            this.timeoutDisposable = Observable.Timer(TimeSpan.FromSeconds(10.0D)).Subscribe(_ =>
+            this.timeoutDisposable = Observable.Timer(TimeSpan.FromSeconds(MySetting.WipeWindowTimeOut)).Subscribe(_ =>
             {
                 missile.onReset = null;
                 this.OnHide(0.0f); // 消さずに残っていたら数忙しく消す
             });
-            missile.onReset = () => this.OnHide(2.0f); // 機体発射なので2秒
+            missile.onReset = () => this.OnHide(MySetting.SecondsWipeWindowHideAfter); // 機体発射なので2秒
             StartCoroutine(ShowCoroutine());
         }
 
