@@ -74,7 +74,7 @@ public class NPCSpawnerManager : MonoBehaviour
 
         // The first one or two NPCs fill the rows nearest the goal. Example: rows at 3.5 and 7.0
         // below the start position.
-        int onPlayerPositionUnitSpawnCount = Mathf.Min(2, npcNos.Count());
+        int onPlayerPositionUnitSpawnCount = Mathf.Min(MySetting.PlayerIndexOnStartChecker, npcNos.Count());
 
         NPCharacter cacheNpCharacter = null;
 
