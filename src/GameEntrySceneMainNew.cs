@@ -298,7 +298,7 @@ public class GameEntrySceneMainNew : PlayerAndGameEntrySceneBase
             yield return new WaitForSeconds(1f);
 
             // The step is whole seconds, so a published value such as 12.5 ends at 0.5 and the
-            // loop stops without showing 0; line 421 shows 0 instead.
+            // loop stops without showing 0; the call after the loop shows 0 instead.
             countdown_time--;
         }
 
