@@ -95,7 +95,7 @@ public class PhysicsHole : MonoBehaviour
 
     private static IntPoint ToIntPoint(float x, float y)
     {
-        return new IntPoint((long)Mathf.RoundToInt(x * ClipperScale), (long)Mathf.RoundToInt(y * ClipperScale));
+        return new IntPoint(Mathf.RoundToInt(x * ClipperScale), Mathf.RoundToInt(y * ClipperScale));
     }
 
     private void ApplyShape()
