@@ -73,15 +73,15 @@ public class RandomMapObjectManager : EntityMapObjectManager
                 myPosition.x += UnityEngine.Random.Range(0f, 10f);
                 myPosition.y += obstacleModel.offsety;
                 myPosition.z = transform.position.z;
-                var gameObject = myObjectPoolService.ReSpawnGameObjectFromPrefab(obstacleModel.prefab, true);
+                var obstacleObject = myObjectPoolService.ReSpawnGameObjectFromPrefab(obstacleModel.prefab, true);
                 // Parented with worldPositionStays false, then placed by world position on the
                 // next line.
-                gameObject.transform.SetParent(transform, false);
-                gameObject.transform.position = myPosition;
-                var mo = gameObject.GetComponent<MO>();
+                obstacleObject.transform.SetParent(transform, false);
+                obstacleObject.transform.position = myPosition;
+                var mo = obstacleObject.GetComponent<MO>();
                 mo.belongingChunkObject = parameter.chunkObject;
                 mo.onCollided = Collided;
-                itemList.Add(gameObject);
+                itemList.Add(obstacleObject);
             }
         }
 
